@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum GameUnitType{
+	Weapon = 0,
+	Armor,
+	Item,
+
+	None,
+
+}
