@@ -32,7 +32,7 @@ public class GameUnitConstant : PropertyComponent
             {
                 // The first access loads the component; every later access reuses the cached
                 // instance.
-                _sharedInstance = (GameUnitConstant)new PropertyComponentLoader("GameUnitConstant").load()[0];
+                _sharedInstance = (GameUnitConstant)new PropertyComponentLoader("GameUnitConstant").load(null)[0];
                 System.GC.Collect();
             }
             return GameUnitConstant._sharedInstance;

@@ -1,0 +1,6 @@
+public enum Platform
+{
+	iOS,
+	iOS_US,
+	AndroidGoogle,
+}
