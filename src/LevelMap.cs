@@ -67,6 +67,7 @@ public class LevelMap : MonoBehaviour {
 		TouchEventDispacher.sharedInstance.addGestureRecognizer("Drag Map", dragMapGR);
 		GameDelegate.onTapPointReceived += onTapPointReceived;
 		GetGPPanel.onPurchased += onGPPurchased;
+		GetGPPanel.onFinish += onGPPanelFinish;
 	}
 	
 	protected void Start () {
@@ -105,6 +106,7 @@ public class LevelMap : MonoBehaviour {
 		DefaultUIGestureRecognizer.sharedInstance.onTouchPressing -= onTouchPressing;
 		GameDelegate.onTapPointReceived -= onTapPointReceived;
 		GetGPPanel.onPurchased -= onGPPurchased;
+		GetGPPanel.onFinish -= onGPPanelFinish;
 	}
 	
 	void updateGridPos (Vector2 gridPos) {
@@ -142,8 +144,6 @@ public class LevelMap : MonoBehaviour {
 		case "get gp btn":
 			setInputEnable(false);
 			GetSCGPPanel.Show();
-			// This handler is added on every tap of this button and is not removed in this class.
-			GetGPPanel.onFinish += onGPPanelFinish;
 			break;
 		}
 	}

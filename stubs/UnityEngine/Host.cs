@@ -36,7 +36,10 @@ namespace StandIn
 			if (throwErrors && World.errors.Count > 0) {
 				Exception[] errors = World.errors.ToArray();
 				World.errors.Clear();
-				throw errors.Length == 1 ? errors[0] : new AggregateException(errors);
+				if (errors.Length == 1) {
+					System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(errors[0]).Throw();
+				}
+				throw new AggregateException(errors);
 			}
 		}
 
