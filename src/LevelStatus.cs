@@ -11,7 +11,7 @@ public class LevelStatus
     /// <summary>
     /// 达到一下等级的耗时比例需要
     /// </summary>
-    public static float[] ratioReq = new float[] { 0.0f, 0.8f, 0.6f };
+    public static float[] ratioReq = new float[] { 0.0f, 0.6f, 0.8f };
 
     /// <summary>
     /// 达成某级的系数
@@ -21,7 +21,7 @@ public class LevelStatus
 
     /// <summary>
     /// Returns 0 (S) to 3 (C) from how far duration overruns superDuration. Example: super 50,
-    /// duration 80 gives ratio 0.6, which passes 0.0 and fails 0.8, so grade 2 (B).
+    /// duration 85 gives ratio 0.7, which passes 0.0 and 0.6 and fails 0.8, so grade 2 (B).
     /// </summary>
     public static int getGrade(int duration,int superDuration)
     {

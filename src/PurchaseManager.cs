@@ -226,6 +226,7 @@ public class PurchaseManager : MonoBehaviour {
 		if(Debug.isDebugBuild){
 			if(OnPurchaseSuccessProduct != null) OnPurchaseSuccessProduct();
 		}else{
+			_Instance.purchaseStart();
 			_Instance.purchaseProduct(index);
 		}
 	}

@@ -139,9 +139,7 @@ public class SaveLoadScene : MonoBehaviour {
 				settingPanelDialog.hideNoButton();
 				break;
 			case "get gp":
-				// This starts the settingButton, whose own name decides what the delayed switch
-				// below does.
-				StartCoroutine(delayUITapped(settingButton));
+				StartCoroutine(delayUITapped(tapjoyButton));
 				break;
 			case "test":
 				SharedData.testPlayer();

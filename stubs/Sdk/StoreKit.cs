@@ -53,4 +53,12 @@ public static class StoreKitManager {
 			purchaseSuccessful(productId, "", 1);
 		}
 	}
+	
+	// For tests only: the player cancels the pending purchase of productId (it then gets no failure).
+	public static void testCancelPurchase(string productId) {
+		SdkStandIn.current.pendingPurchases.Remove(productId);
+		if (purchaseCancelled != null) {
+			purchaseCancelled(productId);
+		}
+	}
 }
