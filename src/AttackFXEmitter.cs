@@ -16,9 +16,9 @@ public class AttackFXEmitter : MonoBehaviour {
 
     public void Emit()
     {
-        // The clone copies the template's active state, so only its position is set here and the
-        // sprite is played directly.
+        // The clone copies the template's hidden state, so it is shown here.
         GameObject effect = (GameObject)Instantiate(animationPlayer);
+        effect.SetActiveRecursively(true);
         effect.transform.position = animationPlayer.transform.position;
         tk2dAnimatedSprite animatedSprite = effect.GetComponent<tk2dAnimatedSprite>();
         if (animatedSprite != null)

@@ -102,8 +102,8 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform = RuntimePlatform.IPhonePlayer;
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-data");
-		public static bool isEditor { get { return false; } }
-		public static bool isWebPlayer { get { return false; } }
+		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor; } }
+		public static bool isWebPlayer { get { return platform == RuntimePlatform.WebPlayer; } }
 		public static bool isPlaying { get { return true; } }
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get { return 0; } }
