@@ -199,14 +199,25 @@ public class GoldTests
 		Host.Quit();
 		Assert.Equal(new[] { "onEndSession", "onStartSession", "onEndSession" }, FlurryController.calls);
 
-		// Level 2 reports the first pay-per-action id; level 1 none.
+		// Levels 2, 5 and 8 report the pay-per-action ids, each change all those passed; level 1 none.
 		Player player = new Player(CareerIndex.Hammer);
 		player.exp = 50;
 		player.updateLevel();
 		Assert.DoesNotContain(TapjoyController.calls, c => c.StartsWith("actionComplete"));
+		string[] ids = System.Array.ConvertAll(CurrentPlatformSetting.tapjoyPlayPerActionIDs, id => "actionComplete " + id);
 		player.exp = 120;
 		player.updateLevel();
-		Assert.Equal(new[] { "actionComplete " + CurrentPlatformSetting.tapjoyPlayPerActionIDs[0] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
+		Assert.Equal(new[] { ids[0] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
+		player.exp = 250 + 400 + 599;
+		player.updateLevel();
+		Assert.Equal(4, player.level);
+		player.exp += 1;
+		player.updateLevel();
+		Assert.Equal(5, player.level);
+		player.exp = 850 + 1150 + 1500;
+		player.updateLevel();
+		Assert.Equal(8, player.level);
+		Assert.Equal(new[] { ids[0], ids[0], ids[0], ids[1], ids[0], ids[1], ids[2] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
 
 		player.money = 600;
 		player.checkFlurryMoneyReach();

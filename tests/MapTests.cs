@@ -316,6 +316,10 @@ public class MapTests
 	{
 		LoadedPlayer();
 		OpenLevelMap();
+		tk2dTextMesh gp = LevelMap.sharedInstance.gp;
+		Assert.Equal("0", gp.committedText);
+		TapjoyController.testGivePoints(25);
+		Assert.True(Host.RunUntil(() => gp.committedText == "25", 11));
 		for (int i = 0; i < 2; i++) {
 			Tap("get gp btn");
 			Assert.True(GameObject.Find("separating btn") != null);

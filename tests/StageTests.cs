@@ -199,6 +199,8 @@ public class StageTests
 			Assert.Equal(moneyBefore + 80, p.money);
 		}
 		Assert.True(s.winPanel.active);
+		Assert.Contains("LogEvent Best Game Duration Stage:0 Level:1 duration=" + s.getGameDuration(), FlurryController.calls);
+		Assert.Contains("LogEvent Win Stage:0 Level:1 win count=1", FlurryController.calls);
 
 		Assert.True(Host.RunUntil(() => Find<EndStagePanel>() != null, 3));
 		EndStagePanel panel = Find<EndStagePanel>();
@@ -377,6 +379,8 @@ public class StageTests
 		Assert.Equal(0, Status(s.player, 3).grade);
 		Assert.Equal(1, Status(s.player, 3).bestGameDuration);
 		Assert.Equal(1, Status(s.player, 3).winCount);
+		Assert.Contains("LogEvent Win Stage:0 Level:3 win count=1", FlurryController.calls);
+		Assert.DoesNotContain(FlurryController.calls, c => c.StartsWith("LogEvent Best Game Duration"));
 		Assert.Equal(0, s.player.exp);
 		Assert.Equal(moneyBefore, s.player.money);
 		Assert.True(Host.RunUntil(() => Find<EndStagePanel>() != null, 4));
@@ -391,6 +395,7 @@ public class StageTests
 		StandardStage first = Enter<StandardStage>(2);
 		Assert.True(Host.RunUntil(() => { TapAt(0.2f, 0.2f); return s.player.isGoingToDie(); }, 30));
 		Assert.Equal(1, Status(s.player, 2).loseCount);
+		Assert.Contains("LogEvent Lose Stage:0 Level:2 lose count=1", FlurryController.calls);
 		Assert.False(Status(s.player, 2).isPassed);
 		Assert.False(s.losePanel.active);
 		Host.Run(0.6f);

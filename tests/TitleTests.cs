@@ -138,8 +138,10 @@ public class TitleTests
 		BootAndTapToStart();
 		Assert.True(title.continueButton.gameObject.active);
 
+		Assert.Equal(new[] { "createBanner 0,0" }, MoPubController.calls);
 		TapAndWait(title.startButton.gameObject, 0.6f);
 		Assert.True(title.saveRecordPanel.gameObject.active);
+		Assert.Equal(new[] { "createBanner 0,0", "destroyBanner" }, MoPubController.calls);
 		SaveRecordDialog[] rows = title.saveRecordDialogs.ToArray();
 		Assert.Equal(new[] { "1", "2" }, new[] { rows[0].lv.committedText, rows[2].lv.committedText });
 		Assert.Equal(new[] { "Whispering Garden", "Dark Forest" }, new[] { rows[0].zone.committedText, rows[2].zone.committedText });
@@ -195,6 +197,7 @@ public class TitleTests
 		BootAndTapToStart();
 		Play.Tap(title.continueButton.gameObject);
 		Assert.True(GoesTo(level));
+		Assert.Equal(new[] { "createBanner 0,0", "destroyBanner" }, MoPubController.calls);
 		Assert.Equal(stack.Split(' '), NavigationController.sharedInstance.sceneNameStack);
 		Assert.Equal(slot, SharedData.currentPlayer.saveIndex);
 		Assert.Equal(zone, SharedData.selectedZoneIndex);
@@ -261,5 +264,11 @@ public class TitleTests
 		Assert.NotNull(gold);
 		Assert.True(gold.GetComponent<GetGPPanel>().dialog.gameObject.active);
 		Assert.False(title.startButton.enabled);
+
+		// Offer wall points, polled every 10 s, become gold pieces shown on the title.
+		Assert.Equal("0", title.gp.committedText);
+		TapjoyController.testGivePoints(25);
+		Assert.True(Host.RunUntil(() => title.gp.committedText == "25", 11));
+		Assert.Equal(25, GlobalStatus.sharedInstance.cash);
 	}
 }
