@@ -201,6 +201,26 @@ public class CareerTests
 	}
 
 	[Fact]
+	public void ATapReachesDefaultUIWithItsButtonUntilDispatchIsSwitchedOffAndOn()
+	{
+		Play.Reset();
+		HTOButton button = Button("button", 0, 0.2f);
+		DefaultUIGestureRecognizer old = DefaultUIGestureRecognizer.sharedInstance;
+		List<HitTestObject> tapped = new List<HitTestObject>();
+		old.onTouchTapped += (sender, hto, touch, from) => tapped.Add(hto);
+		old.onHTOTapped += hto => tapped.Add(hto);
+		Host.Step();
+		Play.Tap(button.gameObject);
+		Assert.Equal(new[] { button.hto, button.hto }, tapped);
+
+		TouchEventDispacher.sharedInstance.isDispaching = false;
+		TouchEventDispacher.sharedInstance.isDispaching = true;
+		Play.Tap(button.gameObject);
+		Assert.Equal(2, tapped.Count);
+		Assert.NotSame(old, DefaultUIGestureRecognizer.sharedInstance);
+	}
+
+	[Fact]
 	public void DragMovesScrollContentByItsWorldMovementWithoutTappingAButtonUnderIt()
 	{
 		Play.Reset();
