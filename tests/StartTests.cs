@@ -1,3 +1,4 @@
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -31,5 +32,22 @@ public class StartTests
 		Assert.False(read.isSFXEnabled);
 		Assert.False(Utility.isMusicEnabled);
 		Assert.False(Utility.isSFXEnabled);
+	}
+
+	[Fact]
+	public void EveryShippedDataFileLoadsThroughTheGamesLoaders()
+	{
+		Stage stage = StageScene.Enter<StandardStage>(1);
+		Assert.Equal(new[] { "Kaeden", "Eleanor", "SirWilhelm" }, SharedData.characterSettings.Select(c => c.prefix));
+		foreach (CharacterSetting.CharacterSettingProperty career in SharedData.characterSettings) {
+			Assert.IsType<Attacker>(new PropertyComponentLoader(career.weaponFileName).load(stage)[0]);
+		}
+		Assert.Equal(2, SharedData.levelSettingsList.Count);
+		for (int level = 0; level < SharedData.getLevelSettings(0).Count; level++) {
+			SharedData.selectedLevelIndex = level;
+			Assert.IsType<StageComponentList>(new PropertyComponentLoader(SharedData.getLevelFileName()).load(stage)[0]);
+		}
+		Assert.NotEmpty(GameUnitConstant.sharedInstance.getGameUnitDefsForPlayer(SharedData.currentPlayer));
+		Assert.NotNull(stage.player.getEquipedSkillAt(0));
 	}
 }
