@@ -48,6 +48,7 @@ public class GoldTests
 		Assert.True(IsLoading());
 		Assert.False(panel.dialog.otherButtons[0].enabled);
 		Assert.Equal(1, Count(StoreKitController.calls, buy));
+		Assert.Equal(1, Count(FlurryController.calls, "LogEvent In App Purchase - Enter in App Purchase"));
 
 		// iOS retries three times, then the failure shows; taps meanwhile hit the blocker.
 		Host.Run(1);
@@ -142,6 +143,7 @@ public class GoldTests
 
 		TapButton(panel.dialog.otherButtons[3]);
 		Assert.Contains("showOffers", TapjoyController.calls);
+		Assert.Contains("LogEvent TapJoy - Enter TapJoy Downlaod Page", FlurryController.calls);
 		Assert.True(panel.dialog.gameObject.active);
 
 		TapjoyController.testGivePoints(30);
@@ -152,6 +154,7 @@ public class GoldTests
 		Assert.Equal(0, TapjoyController.tapPoints);
 		Assert.Contains("spendTapPoints 30", TapjoyController.calls);
 		Assert.Equal(1, received);
+		Assert.Contains("LogEvent TapJoy - Success TapJoy Downlaod", FlurryController.calls);
 		Toast toast = (Toast)Object.FindObjectOfType(typeof(Toast));
 		Assert.Equal("You receive 30 gold pieces from Tapjoy!", toast.message.text);
 		Host.Run(11);
@@ -162,12 +165,27 @@ public class GoldTests
 	[Fact]
 	public void NoPointPollingWhileAStagePlays()
 	{
-		StageScene.Enter<StandardStage>(1);
+		// A player one exp short of level 5 with 490 coins, 100 reported by an earlier win, wins level 1 by tapping.
+		StandardStage stage = StageScene.Enter<StandardStage>(1, p => { p.level = 4; p.exp = 599; p.money = 490; p.moneyReached[0] = true; });
 		TapjoyController.testGivePoints(30);
 		int polls = Count(TapjoyController.calls, "getTapPoints");
+		Play.Tap(GameObject.Find("ok btn"));
+		Assert.True(Host.RunUntil(() => {
+			foreach (Enemy e in StageScene.Enemies()) {
+				if (e.gameObject.active && !e.isGoingToDie()) {
+					StageScene.TapHole(StageScene.HoleOf(e));
+				}
+			}
+			return stage.getIsFinished();
+		}, 60));
 		Host.Run(12);
 		Assert.Equal(polls, Count(TapjoyController.calls, "getTapPoints"));
 		Assert.Equal(0, GlobalStatus.sharedInstance.cash);
+		// The end panel's level-up reports the pay-per-action ids of levels 2 and 5; the win the money newly reached.
+		Assert.Equal(5, stage.player.level);
+		string[] ids = System.Array.ConvertAll(CurrentPlatformSetting.tapjoyPlayPerActionIDs, id => "actionComplete " + id);
+		Assert.Equal(new[] { ids[0], ids[1] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
+		Assert.Equal(new[] { "LogEvent Money reach 200", "LogEvent Money reach 500" }, FlurryController.calls.FindAll(c => c.Contains("Money reach")));
 
 		NavigationController.sharedInstance.popScene();
 		Host.RunUntil(() => Application.loadedLevelName == "LevelMap_Garden", 5);
@@ -199,7 +217,7 @@ public class GoldTests
 		Host.Quit();
 		Assert.Equal(new[] { "onEndSession", "onStartSession", "onEndSession" }, FlurryController.calls);
 
-		// Levels 2, 5 and 8 report the pay-per-action ids, each change all those passed; level 1 none.
+		// Levels 2 and 8 report the pay-per-action ids, each change all those passed; level 1 none.
 		Player player = new Player(CareerIndex.Hammer);
 		player.exp = 50;
 		player.updateLevel();
@@ -208,20 +226,9 @@ public class GoldTests
 		player.exp = 120;
 		player.updateLevel();
 		Assert.Equal(new[] { ids[0] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
-		player.exp = 250 + 400 + 599;
-		player.updateLevel();
-		Assert.Equal(4, player.level);
-		player.exp += 1;
-		player.updateLevel();
-		Assert.Equal(5, player.level);
-		player.exp = 850 + 1150 + 1500;
+		player.exp = 250 + 400 + 600 + 850 + 1150 + 1500;
 		player.updateLevel();
 		Assert.Equal(8, player.level);
-		Assert.Equal(new[] { ids[0], ids[0], ids[0], ids[1], ids[0], ids[1], ids[2] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
-
-		player.money = 600;
-		player.checkFlurryMoneyReach();
-		player.checkFlurryMoneyReach();
-		Assert.Equal(new[] { "LogEvent Money reach 100", "LogEvent Money reach 200", "LogEvent Money reach 500" }, FlurryController.calls.FindAll(c => c.Contains("Money reach")));
+		Assert.Equal(new[] { ids[0], ids[0], ids[1], ids[2] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
 	}
 }

@@ -203,6 +203,7 @@ public class InventoryTests
 		GameUnit mallet = player.getInBagGameUnits(GameUnitType.Weapon).Single();
 		Assert.Equal(1000001, mallet.definition.gameUnitID);
 		Assert.Equal(150, SharedData.loadPlayer(0).money);
+		Assert.Contains("LogEvent Buy Item:1000001 Wooden Mallet", FlurryController.calls);
 		Assert.Equal("Equip now?", Shown(dialog.message));
 
 		Tap(dialog.yesButton.gameObject);
@@ -285,6 +286,15 @@ public class InventoryTests
 		Tap(buy.premiumItemDialog.noButton.gameObject);
 		Assert.Equal(20, GlobalStatus.sharedInstance.cash);
 
+		// The status screen's get-gp button opens the gold panel over it; closing that gives the screen back.
+		Tap(status.getPointButton.gameObject);
+		Assert.False(status.backButton.enabled);
+		GetGPPanel gp = GetSCGPPanel.sharedInstance;
+		Assert.True(gp.dialog.gameObject.active);
+		Tap(gp.dialog.yesButton.gameObject);
+		Assert.False(gp.dialog.gameObject.active);
+		Assert.True(status.backButton.enabled);
+
 		// With 40 it is bought with cash, saved; its level 2 is above the player's, so no equip offer.
 		GlobalStatus.sharedInstance.cash = 40;
 		Tap(manage.btns[1]);
@@ -301,9 +311,9 @@ public class InventoryTests
 		player.buyGameUnit(Unit(1000001));
 		Assert.Equal(60, player.money);
 		Assert.Contains(hammer, player.availableGameUnits);
-		Assert.ThrowsAny<Exception>(() => player.equipGameUnit(hammer));
+		Assert.Equal("The player doesn't own this game unit:" + hammer.definition.name, Assert.Throws<Exception>(() => player.equipGameUnit(hammer)).Message);
 		GameUnit charm = InBag(player, 1200001);
-		Assert.ThrowsAny<Exception>(() => player.equipGameUnit(charm, 0));
+		Assert.Equal("Game unit type mismatch", Assert.Throws<Exception>(() => player.equipGameUnit(charm, 0)).Message);
 		player.sellGameUnit(charm, 36);
 		Assert.Contains(charm, player.getInBagGameUnits(GameUnitType.Item));
 		Assert.Equal(10, GlobalStatus.sharedInstance.cash);

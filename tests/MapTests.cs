@@ -262,6 +262,14 @@ public class MapTests
 		Assert.Equal(ScrollSelectPanel.TagType.Shop, ScrollSelectPanel.targetTagType);
 		Assert.Equal(GameUnitType.Weapon, ScrollSelectPanel.targetGameUnitType);
 		Assert.Equal(1, CharacterStatus.targetPanelIndex);
+
+		// Once its required level 2 is passed, shop 2 opens on the map it comes back to.
+		Pass(player, 2, 0);
+		NavigationController.sharedInstance.popScene();
+		Loaded("LevelMap_Garden");
+		Tap("shop 2");
+		Loaded("CharacterStatus");
+		Assert.Equal(GameUnitType.Item, ScrollSelectPanel.targetGameUnitType);
 	}
 
 	[Fact]
@@ -286,6 +294,11 @@ public class MapTests
 		Tap("arrow up");
 		Tap("arrow up");
 		Assert.Equal(0.25f, grid.position.y, 4);
+		for (int i = 0; i < 2; i++) {
+			Play.Drag(new Vector2(600, 800), new Vector2(40, 100), 4);
+		}
+		Assert.Equal(new Vector3(-0.5f, -0.5f, 0), grid.position);
+		Assert.Equal(new Vector3(-0.25f, -0.25f, 0), background.position);
 	}
 
 	[Fact]

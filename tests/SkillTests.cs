@@ -106,32 +106,47 @@ public class SkillTests
 		Assert.True(Host.RunUntil(() => s.aliveEnemyCount == 2, 3));
 		Enemy tough = StageScene.Enemies().First(e => !e.isGoingToDie());
 		tough.hp = 100;
+		// On a replay a tap hits in wave 1, and the won end panel greys nothing.
+		StageScene.TapHole(StageScene.HoleOf(tough));
 		Play.Tap(s.skillButtons[0].gameObject);
 		Assert.True(Host.RunUntil(() => Time.timeScale == 1, 3));
-		Assert.Equal(80, tough.hp);
+		Assert.Equal(70, tough.hp);
 		float left = zap.getRemainingCoolDown();
 		Play.Tap(s.skillButtons[0].gameObject);
 		Assert.Equal(1, Time.timeScale);
 		Assert.True(zap.getRemainingCoolDown() < left);
 		Host.Run(1.5f);
-		Assert.Equal(80, tough.hp);
+		Assert.Equal(70, tough.hp);
+		Kill(tough);
+		Assert.True(Host.RunUntil(s.getIsFinished, 5));
+		Greyed(Panel("exit"), false);
+		Greyed(GameObject.Find("retry"), false);
+		Assert.Null(GameObject.Find("GardenTutorial_InvHint(Clone)"));
 	}
 
 	[Fact]
 	public void SlowedEnemiesCountDownToTheirAttackAtTheSlowFactorForItsDuration()
 	{
-		Replay();
+		// Zap's button fires a slow: an AreaOfSlowSkillDef with Zap's property in its place before the stage reads it.
+		StageScene.Enter<GardenTutorialStage>(0, p => {
+			p.zoneStatusList[0].levelStatusList[0].isPassed = true;
+			SkillDef zap = SkillConstant.sharedInstance.getSkillDefByPrefix("Zap");
+			AreaOfSlowSkillDef slow = zap.gameObject.AddComponent<AreaOfSlowSkillDef>();
+			slow.init(null, zap.getProperty(), zap.components);
+			SkillConstant.sharedInstance.skillDefs["Zap"] = slow;
+		});
 		Assert.True(Host.RunUntil(() => StageScene.Enemies().Length == 1, 5));
 		Enemy slowed = StageScene.Enemies()[0];
 		float start = Time.time;
-		new GameObject("slow").AddComponent<AreaOfSlowSkillDef>().onEvaluate(s, s.player.getEquipedSkillAt(0));
+		Play.Tap(s.skillButtons[0].gameObject);
 		Dictionary<Enemy, float> attackedAfter = new Dictionary<Enemy, float>();
 		Enemy.onEnemyAttacked += e => attackedAfter[e] = Time.time - start;
 		Assert.True(Host.RunUntil(() => attackedAfter.ContainsKey(slowed), 8));
 		Enemy other = attackedAfter.OrderBy(a => a.Value).First(a => a.Key != slowed).Key;
-		// Rats attack 3 s after showing up; the slowed one gained only 0.3 s in the 3 s of its slow.
+		// Rats attack 3 s after showing up; the slowed one gained only 0.3 s in the 3 s of its slow,
+		// and none in the skill's 0.15 s.
 		Assert.InRange(attackedAfter[other], 3.4f, 3.6f);
-		Assert.InRange(attackedAfter[slowed], 5.6f, 5.8f);
+		Assert.InRange(attackedAfter[slowed], 5.8f, 5.9f);
 	}
 
 	[Fact]
@@ -207,5 +222,11 @@ public class SkillTests
 		quit.AddComponent<tk2dSprite>();
 		Play.Tap(s.pauseBtn);
 		Greyed(quit, false);
+		Play.Tap(GameObject.Find("resume"));
+		s.player.setCurrentArmor(0);
+		s.player.setCurrentHP(1);
+		Assert.True(Host.RunUntil(s.getIsFinished, 4));
+		Greyed(Panel("exit"), false);
+		Greyed(GameObject.Find("inventory"), false);
 	}
 }

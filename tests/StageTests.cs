@@ -150,6 +150,7 @@ public class StageTests
 	static void TapUntil(Func<bool> done)
 	{
 		Assert.True(Host.RunUntil(() => {
+			Assert.Equal(Enemies().Length, Enemies().Select(HoleOf).Distinct().Count());
 			foreach (Enemy e in Enemies()) {
 				if (Hurtable(e) && !done()) {
 					moneyBefore = s.player.money;
@@ -184,18 +185,23 @@ public class StageTests
 	[Fact]
 	public void WinningLevelOneByTappingPaysSavesAndEndsOnTheEndPanel()
 	{
-		Enter<StandardStage>(1);
+		Enter<StandardStage>(1, p => p.exp = 5);
+		Host.Run(3);
+		Assert.Empty(Enemies());
 		Play.Tap(GameObject.Find("ok btn"));
 		int kills = 0;
 		s.didEnemyDie += e => kills++;
+		// A slow player: enemies are held from attacking while he waits, so his time makes grade B.
+		float start = Time.time;
+		Assert.True(Host.RunUntil(() => { foreach (Enemy e in Enemies()) e.isAttackingPaused = true; return Time.time - start > 50; }, 51));
 		TapUntil(s.getIsFinished);
 
-		int grade = LevelStatus.getGrade(s.getGameDuration(), 30);
+		Assert.Equal(51, s.getGameDuration());
 		foreach (Player p in new[] { s.player, SharedData.loadPlayer(0) }) {
 			Assert.True(Status(p, 1).isPassed);
 			Assert.Equal(s.getGameDuration(), Status(p, 1).bestGameDuration);
-			Assert.Equal(grade, Status(p, 1).grade);
-			Assert.Equal((int)Mathf.Round(LevelStatus.gradeAwardPortion[grade] * 40), p.exp);
+			Assert.Equal(2, Status(p, 1).grade);
+			Assert.Equal(25, p.exp);
 			Assert.Equal(moneyBefore + 80, p.money);
 		}
 		Assert.True(s.winPanel.active);
@@ -207,7 +213,8 @@ public class StageTests
 		Assert.Equal("" + kills, panel.kill.text);
 		Assert.Equal("" + s.player.money, panel.money.text);
 		Assert.Equal(Utility.displayTime(s.getGameDuration()), panel.time.text);
-		Assert.Equal("MEET GRADE " + LevelStatus.gradeNames[grade] + ":", panel.gradeName.text);
+		Assert.Equal("20", panel.exp.text);
+		Assert.Equal("MEET GRADE B:", panel.gradeName.text);
 		Host.Run(3);
 		Play.Tap(GameObject.Find("exit"));
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "LevelMap_Garden", 3));
@@ -226,7 +233,9 @@ public class StageTests
 	public void ATapHitsWithThePlayersDamageUnlessBlockedAMissCostsOneAndOutsideTheFrameNothing()
 	{
 		Enter<StandardStage>(2);
-		Assert.True(Host.RunUntil(() => Enemies().Length > 0, 3));
+		Host.Run(1.9f);
+		Assert.Empty(Enemies());
+		Assert.True(Host.RunUntil(() => Enemies().Length > 0, 0.3f));
 		BlockingEnemy e = (BlockingEnemy)Enemies()[0];
 		int hole = HoleOf(e), kills = 0;
 		s.didEnemyDie += x => kills++;
@@ -236,7 +245,10 @@ public class StageTests
 		Assert.True(e.getIsBlocking());
 		TapHole(hole);
 		Assert.Equal(20, e.hp);
-		Assert.Equal(before - 1, armor(), 1);
+		Assert.Equal(before - 2, armor(), 1);
+		Host.Run(0.1f);
+		Assert.InRange(s.beingDamagedVFX.sprite.color.a, 0.2f, 0.8f);
+		Assert.NotEqual(Vector3.zero, Camera.main.transform.position);
 		Assert.True(Host.RunUntil(() => !e.getIsBlocking(), 1.1f));
 		TapHole(hole);
 		Assert.Equal(10, e.hp);
@@ -284,6 +296,13 @@ public class StageTests
 		Assert.Equal(hp / 20, s.playerHPBarIndicator.hpBar.scale.x, 3);
 		Assert.Equal(armor / 4, s.playerArmorBarIndicator.hpBar.scale.x, 3);
 
+		Enemy striker = null;
+		Assert.True(Host.RunUntil(() => (striker = Enemies().FirstOrDefault(e => Hurtable(e) && e.invulnerable)) != null, 10));
+		hp = p.getCurrentHP() + p.getCurrentArmor();
+		TapHole(HoleOf(striker));
+		Assert.Equal(striker.enemyProperty.attribute.hp, striker.hp);
+		Assert.Equal(hp, p.getCurrentHP() + p.getCurrentArmor(), 0.1f);
+
 		Enemy leaver = null;
 		Assert.True(Host.RunUntil(() => (leaver = Enemies().FirstOrDefault(e => e is StandardEnemy && !e.isAttacking)) != null, 10));
 		((StandardEnemy.StandardEnemyProperty)leaver.getProperty()).willAttack = false;
@@ -296,17 +315,19 @@ public class StageTests
 	{
 		Enter<StandardStage>(1);
 		Play.Tap(GameObject.Find("ok btn"));
+		UnityEngine.Random.seed = 5; // its first bonuses: a coin, a heart, a coin
 		s.player.setCurrentHP(10);
-		for (int round = 0; round < 2; round++) {
+		for (int round = 0; round < 3; round++) {
 			BonusEnemy bonus = null;
 			TapUntil(() => (bonus = Find<BonusEnemy>()) != null || s.getIsFinished());
 			Assert.NotNull(bonus);
 			int money = s.player.money;
 			float hp = s.player.getCurrentHP();
-			if (round == 0) {
+			if (round < 2) {
+				Assert.Equal(round == 0 ? "BonusCoin" : "BonusHeart", bonus.getID());
 				TapHole(HoleOf(bonus));
-				Assert.Equal(money + (bonus.getID() == "BonusCoin" ? 10 : 0), s.player.money);
-				Assert.Equal(hp + (bonus.getID() == "BonusHeart" ? 5 : 0), s.player.getCurrentHP());
+				Assert.Equal(money + 10 * (1 - round), s.player.money);
+				Assert.Equal(hp + 5 * round, s.player.getCurrentHP());
 				Host.Run(0.3f);
 			} else {
 				Host.Run(1.5f);

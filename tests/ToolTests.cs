@@ -57,6 +57,7 @@ public class ToolTests
 		}
 		Host.Step();
 		GameObject vfx = GameObject.Find("VFX_Weapon_Hammer_hit_2(Clone)");
+		Assert.NotNull(GameObject.Find("VFX_Weapon_Hammer_hit(Clone)"));
 		Assert.NotNull(GameObject.Find("VFX_Weapon_Hammer_hit_4(Clone)"));
 		ParticleEmitter[] emitters = vfx.GetComponentsInChildren<ParticleEmitter>();
 		Assert.Equal(3, emitters.Length);
@@ -175,7 +176,7 @@ public class ToolTests
 		Assert.Equal("o2", pool.getObject());
 		pool.addObject("a");
 		Assert.Equal(new[] { "a" }, pool.getAllObjects());
-		Assert.Empty(pool.pool);
+		Assert.Equal("o3", pool.getObject());
 	}
 
 	[Fact]
