@@ -84,13 +84,6 @@ public class InventoryTests
 	static tk2dTextMesh Text(Transform parent) { return Child("text", parent).AddComponent<tk2dTextMesh>(); }
 	static tk2dTextMesh[] Texts(Transform parent, int n) { return Enumerable.Range(0, n).Select(i => Text(parent)).ToArray(); }
 
-	static tk2dSprite Sprite(GameObject go)
-	{
-		tk2dSprite s = go.AddComponent<tk2dSprite>();
-		s.collection = TK2DUtility.sharedInstance.getSpriteCollectionDataByName("SceneSpriteCollection3");
-		return s;
-	}
-
 	static Dialog BuyDialog(Transform parent)
 	{
 		Dialog d = Dialog.create();
@@ -111,7 +104,7 @@ public class InventoryTests
 
 		equipment = new GameObject("equipment").AddComponent<EquipmentPanel>();
 		string[] slots = { "equip weapon", "equip armor", "equip item 0", "equip item 1" };
-		equipment.itemIcons = slots.Select((n, i) => Sprite(Child("icon", Button<HTOButton>(n, 0.3f * i - 0.5f, 0.6f).transform))).ToArray();
+		equipment.itemIcons = slots.Select((n, i) => Play.Sprite(Child("icon", Button<HTOButton>(n, 0.3f * i - 0.5f, 0.6f).transform))).ToArray();
 
 		GameObject panel = new GameObject("manage panel");
 		Transform pt = panel.transform;
@@ -122,9 +115,9 @@ public class InventoryTests
 		manage.scrollBar = Child("scroll", pt, -0.36f, 0).AddComponent<ScrollBar>();
 		manage.scrollBar.init(new Rect(0, 0, 0.72f, 0.184f), Vector2.zero, 1);
 		manage.emptyLabel = Child("none", pt);
-		manage.itemIcon = Sprite(Child("item icon", pt));
-		manage.priceIcon = Sprite(Child("price icon", pt));
-		manage.attributeIcons = new[] { Sprite(Child("a", pt)), Sprite(Child("b", pt)), Sprite(Child("c", pt)) };
+		manage.itemIcon = Play.Sprite(Child("item icon", pt));
+		manage.priceIcon = Play.Sprite(Child("price icon", pt));
+		manage.attributeIcons = new[] { Play.Sprite(Child("a", pt)), Play.Sprite(Child("b", pt)), Play.Sprite(Child("c", pt)) };
 		manage.attributes = Texts(pt, 3);
 		manage.itemName = Text(pt);
 		manage.description = Text(pt);
@@ -133,7 +126,7 @@ public class InventoryTests
 		manage.otherButtons = new List<HTOButton> { Button<HTOButton>("scroll arrow left", -0.5f, 0.09f, pt), Button<HTOButton>("scroll arrow right", 0.5f, 0.09f, pt) };
 		manage.btns = new[] { Button<HTOButton>("manage btn 0", -0.3f, -0.6f, pt).gameObject, Button<HTOButton>("manage btn 1", 0.3f, -0.6f, pt).gameObject };
 		manage.btnTexts = Texts(pt, 2);
-		manage.gameUnitTypeButtons = Enumerable.Range(0, 3).Select(i => Sprite(Button<HTOButton>("type button " + i, 0.3f * i - 0.3f, 0.3f, pt).gameObject).GetComponent<HTOButton>()).ToList();
+		manage.gameUnitTypeButtons = Enumerable.Range(0, 3).Select(i => Play.Sprite(Button<HTOButton>("type button " + i, 0.3f * i - 0.3f, 0.3f, pt).gameObject).GetComponent<HTOButton>()).ToList();
 
 		GameObject statusPanel = new GameObject("status panel");
 		Transform st = statusPanel.transform;
@@ -142,8 +135,8 @@ public class InventoryTests
 		sheet.descText = Text(st);
 		sheet.levelText = Text(st);
 		sheet.expText = Text(st);
-		sheet.charImage = Sprite(Child("portrait", st));
-		sheet.expBar = Sprite(Child("exp bar", st));
+		sheet.charImage = Play.Sprite(Child("portrait", st));
+		sheet.expBar = Play.Sprite(Child("exp bar", st));
 		sheet.expBar.scale = new Vector3(2, 1, 1);
 
 		GameObject root = new GameObject("CharacterStatus");
@@ -153,7 +146,7 @@ public class InventoryTests
 		string[] tags = { "status btn", "tag 0", "tag 1" };
 		status.tagButtons = tags.Select((n, i) => {
 			SpriteHTOButton tag = Button<SpriteHTOButton>(n, 0.3f * i - 0.5f, 0.9f);
-			tag.sprite = Sprite(tag.gameObject);
+			tag.sprite = Play.Sprite(tag.gameObject);
 			tag.spriteNames = new string[0];
 			return tag;
 		}).ToArray();

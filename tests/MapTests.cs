@@ -48,13 +48,6 @@ public class MapTests
 
 	static void Tap(string name) { Play.Tap(GameObject.Find(name)); Host.Run(2); }
 
-	static tk2dSprite Sprite(GameObject go)
-	{
-		tk2dSprite sprite = go.AddComponent<tk2dSprite>();
-		sprite.collection = TK2DUtility.sharedInstance.getSpriteCollectionDataByName("SceneSpriteCollection3");
-		return sprite;
-	}
-
 	static string SpriteName(string name)
 	{
 		tk2dSprite s = GameObject.Find(name).GetComponent<tk2dSprite>();
@@ -93,9 +86,9 @@ public class MapTests
 		map.mapScrollBar = bar;
 		map.goButton = Button<SpriteHTOButton>("go button", 0, -0.6f);
 		map.goButton.spriteNames = new string[0];
-		map.charIcon = Sprite(new GameObject("char icon"));
-		map.map = Sprite(bar.content.gameObject);
-		map.zoneSprites = new[] { Sprite(new GameObject("zone 0")), Sprite(new GameObject("zone 1")) };
+		map.charIcon = Play.Sprite(new GameObject("char icon"));
+		map.map = Play.Sprite(bar.content.gameObject);
+		map.zoneSprites = new[] { Play.Sprite(new GameObject("zone 0")), Play.Sprite(new GameObject("zone 1")) };
 		map.zoneName = new GameObject("zone name").AddComponent<tk2dTextMesh>();
 		string[] ui = { "arrow left", "arrow right", "back btn", "char btn" };
 		for (int i = 0; i < ui.Length; i++) {
@@ -111,12 +104,12 @@ public class MapTests
 		Dialog shopDialog = Dialog.create();
 		GameObject grade = new GameObject("grade");
 		grade.transform.parent = dialog.transform;
-		Sprite(grade);
+		Play.Sprite(grade);
 
 		GameObject grid = new GameObject("Grid");
 		for (int i = 0; i < 4; i++) {
 			HTOButton btn = Button<HTOButton>("level btn " + i, 0.3f * i - 0.45f, 0.3f * i - 0.45f, 0.2f, grid.transform);
-			Sprite(btn.gameObject);
+			Play.Sprite(btn.gameObject);
 			btn.gameObject.AddComponent<LevelMapLevelInfo>().nextDirection = i;
 		}
 		string[] ui = { "back btn", "char btn", "get gp btn", "arrow up", "arrow down", "arrow left", "arrow right" };
@@ -137,7 +130,7 @@ public class MapTests
 		map.background = new GameObject("background").transform;
 		map.minGridPos = new Vector2(-0.5f, -0.5f);
 		map.maxGridPos = new Vector2(0.5f, 0.5f);
-		map.charWalkIcon = Sprite(new GameObject("walk icon"));
+		map.charWalkIcon = Play.Sprite(new GameObject("walk icon"));
 		map.buttons = buttons;
 		map.separatingButton = separating;
 		map.bgmName = "map";
@@ -148,7 +141,7 @@ public class MapTests
 		ZoneClearIndicator clear = go.AddComponent<ZoneClearIndicator>();
 		clear.requiredLevel = 3;
 		clear.indicatingAnimatedSprite = new GameObject("indicator anim").AddComponent<tk2dAnimatedSprite>();
-		clear.indicatingSprite = Sprite(new GameObject("indicator"));
+		clear.indicatingSprite = Play.Sprite(new GameObject("indicator"));
 		clear.clearSpriteName = "areamap_ui_4";
 		clear.sfxName = "clear";
 		go.active = true;

@@ -28,6 +28,14 @@ public static class Play
 		Host.RunUntil(() => Application.loadedLevelName == "SaveLoadScene", 10);
 	}
 
+	/// <summary>A sprite of the collection that holds the scene sprites' names.</summary>
+	public static tk2dSprite Sprite(GameObject go)
+	{
+		tk2dSprite sprite = go.AddComponent<tk2dSprite>();
+		sprite.collection = TK2DUtility.sharedInstance.getSpriteCollectionDataByName("SceneSpriteCollection3");
+		return sprite;
+	}
+
 	public static Vector2 ScreenPoint(GameObject go)
 	{
 		return Camera.main.WorldToScreenPoint(go.transform.position);

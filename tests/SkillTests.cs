@@ -10,18 +10,6 @@ public class SkillTests
 	static StandardStage s { get { return StageScene.stage; } }
 	static readonly Color grey = new Color(0.5f, 0.5f, 0.5f, 1);
 
-	static void TapAt(float x, float y) { Play.Tap((Vector2)Camera.main.WorldToScreenPoint(new Vector3(x, y, 0))); }
-
-	/// <summary>Waits out the script dialog's fade-in, taps once per line, waits out the fade-out.</summary>
-	static void Lines(int lines)
-	{
-		Host.Run(1.1f);
-		for (int i = 0; i < lines; i++) {
-			TapAt(0, 0.75f);
-		}
-		Host.Run(0.6f);
-	}
-
 	static Transform Tip(Component c) { return c.transform.Find("TutorialStageTip(Clone)"); }
 
 	static void Kill(Enemy e)
@@ -154,7 +142,7 @@ public class SkillTests
 	{
 		StageScene.Enter<GardenTutorialStage>(0);
 		SkillButton button = s.skillButtons[0];
-		Lines(2);
+		StageScene.ReadLines(2);
 		Assert.True(Host.RunUntil(() => StageScene.Enemies().Length == 2, 4));
 		Assert.False(button.btn.enabled);
 		Assert.False(button.icon.gameObject.active);
@@ -169,7 +157,7 @@ public class SkillTests
 		Assert.Null(Tip(third));
 		Kill(third);
 		Host.Run(0.5f);
-		Lines(1);
+		StageScene.ReadLines(1);
 		Assert.True(button.btn.enabled);
 		Assert.True(button.icon.gameObject.active);
 		Assert.Equal(0, button.cd.scale.y);
@@ -191,7 +179,7 @@ public class SkillTests
 		Play.Tap(button.gameObject);
 		Assert.Null(Tip(button));
 		Assert.True(Host.RunUntil(s.getIsFinished, 5));
-		Lines(1);
+		StageScene.ReadLines(1);
 		GameObject exit = Panel("exit");
 		Greyed(exit, true);
 		Greyed(GameObject.Find("retry"), true);
@@ -203,12 +191,12 @@ public class SkillTests
 	public void TheTutorialsLossLeadsToRetryAndAReplayHasNoTutorial()
 	{
 		StageScene.Enter<GardenTutorialStage>(0);
-		Lines(2);
+		StageScene.ReadLines(2);
 		Assert.True(Host.RunUntil(() => StageScene.Enemies().Length == 2, 4));
 		s.player.setCurrentArmor(0);
 		s.player.setCurrentHP(1);
 		Assert.True(Host.RunUntil(s.getIsFinished, 4));
-		Lines(1);
+		StageScene.ReadLines(1);
 		Greyed(Panel("exit"), true);
 		Greyed(GameObject.Find("inventory"), true);
 		Greyed(GameObject.Find("retry"), false);

@@ -130,6 +130,18 @@ public static class StageScene
 	}
 
 	// A tap at the screen point of hole i.
+	public static void TapAt(float x, float y) { Play.Tap((Vector2)Camera.main.WorldToScreenPoint(new Vector3(x, y, 0))); }
+
+	// Waits out the script dialog's fade-in, taps once per line, waits out the fade-out.
+	public static void ReadLines(int lines)
+	{
+		Host.Run(1.1f);
+		for (int i = 0; i < lines; i++) {
+			TapAt(0, 0.75f);
+		}
+		Host.Run(0.6f);
+	}
+
 	public static void TapHole(int i) { Play.Tap(stage.points[i].gameObject); }
 
 	// The enemies showing now.
@@ -159,18 +171,6 @@ public class StageTests
 			}
 			return done();
 		}, 60));
-	}
-
-	static void TapAt(float x, float y) { Play.Tap((Vector2)Camera.main.WorldToScreenPoint(new Vector3(x, y, 0))); }
-
-	// Waits out the script dialog's fade-in, taps once per line, waits out the fade-out.
-	static void ReadLines(int lines)
-	{
-		Host.Run(1.1f);
-		for (int i = 0; i < lines; i++) {
-			TapAt(0, 0.75f);
-		}
-		Host.Run(0.6f);
 	}
 
 	static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }
