@@ -10,8 +10,6 @@ namespace UnityEngine
 		public bool orthographic = true;
 		public float orthographicSize = 1;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public float depth;
-		public Color backgroundColor = Color.black;
 
 		public static Camera main {
 			get {
@@ -44,7 +42,6 @@ namespace UnityEngine
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class AnimationClip : Object
 	{
@@ -58,12 +55,10 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public float speed = 1;
 		public float time;
-		public float weight = 1;
 		public int layer;
 		public bool enabled;
 		public WrapMode wrapMode;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0 ? time / length : 1; } set { time = value * length; } }
 	}
 
 	/// <summary>Named clips with lengths; playing only advances their time, no pose is animated.</summary>
@@ -71,13 +66,11 @@ namespace UnityEngine
 	{
 		public List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public IEnumerator<AnimationState> GetEnumerator() { return states.GetEnumerator(); }
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return states.GetEnumerator(); }
-		public int GetClipCount() { return states.Count; }
 
 		public void AddClip(AnimationClip clip, string name)
 		{
@@ -92,16 +85,14 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
 		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
-		public bool Play(string name, PlayMode mode)
+		public bool Play(string name)
 		{
 			AnimationState state = this[name];
 			if (state == null) {
 				return false;
 			}
 			foreach (AnimationState s in states) {
-				if (s != state && (mode == PlayMode.StopAll || s.layer == state.layer)) {
+				if (s != state && s.layer == state.layer) {
 					s.enabled = false;
 				}
 			}
@@ -111,11 +102,7 @@ namespace UnityEngine
 			state.enabled = true;
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
-		public void Rewind() { foreach (AnimationState s in states) { s.time = 0; } }
-		public void Sample() { }
 
 		internal override void EngineUpdate()
 		{
@@ -134,7 +121,7 @@ namespace UnityEngine
 
 		internal override void OnCloned()
 		{
-			states = states.Select(s => new AnimationState { name = s.name, clip = s.clip, speed = s.speed, time = s.time, weight = s.weight, layer = s.layer, enabled = s.enabled, wrapMode = s.wrapMode }).ToList();
+			states = states.Select(s => new AnimationState { name = s.name, clip = s.clip, speed = s.speed, time = s.time, layer = s.layer, enabled = s.enabled, wrapMode = s.wrapMode }).ToList();
 		}
 	}
 
@@ -143,22 +130,17 @@ namespace UnityEngine
 		public float length;
 	}
 
-	/// <summary>Keeps what it was told to play; no sound.</summary>
+	/// <summary>Knows whether it plays; no sound.</summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
-		public float volume = 1;
 		public float pitch = 1;
-		public bool playOnAwake = true;
 		public bool isPlaying { get; private set; }
-		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { oneShots.Add(clip); }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots.Add(clip); }
+		public void PlayOneShot(AudioClip clip) { }
 	}
 
 	public class Renderer : Component
@@ -173,13 +155,10 @@ namespace UnityEngine
 		public bool enabled = true;
 		public int emitted;
 		public void Emit() { emitted++; }
-		public void Emit(int count) { emitted += count; }
-		public void ClearParticles() { }
 	}
 
 	public class TextAsset : Object
 	{
 		public string text;
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 }

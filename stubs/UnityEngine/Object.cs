@@ -29,17 +29,8 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is Object && this == (Object)o; }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
-		public int GetInstanceID() { return GetHashCode(); }
 
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = Cloner.Instantiate(original, null);
-			Transform t = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return clone;
-		}
 
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t)
@@ -115,7 +106,6 @@ namespace UnityEngine
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 		internal bool live { get { return activeSelf && !isAsset && !destroyed; } }
 
@@ -214,12 +204,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 			}
 		}
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			foreach (GameObject go in transform.Subtree().ToArray()) {
-				go.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			}
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -246,11 +230,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return World.objects.FirstOrDefault(go => !go.destroyed && go.activeSelf && go.tag == tag);
-		}
 	}
 
 	public class Component : Object
@@ -263,7 +242,6 @@ namespace UnityEngine
 		public Animation animation { get { return _gameObject.animation; } }
 		public AudioSource audio { get { return _gameObject.audio; } }
 		public Renderer renderer { get { return _gameObject.renderer; } }
-		public Camera camera { get { return _gameObject.camera; } }
 		public ParticleEmitter particleEmitter { get { return _gameObject.particleEmitter; } }
 
 		public T GetComponent<T>() where T : Component { return _gameObject.GetComponent<T>(); }
@@ -310,7 +288,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, enableCalled;
-		public bool useGUILayout = true;
 
 		internal void Activate()
 		{
@@ -361,8 +338,6 @@ namespace UnityEngine
 		public void CancelInvoke() { World.invokes.RemoveAll(e => e.owner == (object)this); }
 		public void CancelInvoke(string methodName) { World.invokes.RemoveAll(e => e.owner == (object)this && e.method == methodName); }
 		public bool IsInvoking(string methodName) { return World.invokes.Any(e => e.owner == (object)this && e.method == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public sealed class Transform : Component, IEnumerable
@@ -371,14 +346,12 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition = Vector3.zero;
 		public Vector3 localScale = Vector3.one;
-		public Quaternion localRotation = Quaternion.identity;
 
 		public Transform parent {
 			get { return _parent; }
 			set {
-				// Keeps the world position, rotation and scale, as Unity does.
+				// Keeps the world position and scale, as Unity does.
 				Vector3 pos = position;
-				Quaternion rot = rotation;
 				Vector3 scale = lossyScale;
 				if (_parent != null) {
 					_parent.children.Remove(this);
@@ -387,8 +360,6 @@ namespace UnityEngine
 				if (value != null) {
 					value.children.Add(this);
 				}
-				position = pos;
-				rotation = rot;
 				Vector3 ps = value == null ? Vector3.one : value.lossyScale;
 				localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
@@ -400,41 +371,24 @@ namespace UnityEngine
 			get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
 		}
 
-		public Quaternion rotation {
-			get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
-			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-
 		public Vector3 position {
 			get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
 			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 
-		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+		public Vector3 TransformPoint(Vector3 p) { return position + Vector3.Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 s = lossyScale;
-			Vector3 local = Quaternion.Inverse(rotation) * (p - position);
+			Vector3 local = p - position;
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
 
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public void Translate(Vector3 translation) { position += translation; }
 
-		public void Translate(Vector3 translation) { position += rotation * translation; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
-
-		public Transform root { get { return _parent == null ? this : _parent.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform t) { return this == t || (_parent != null && _parent.IsChildOf(t)); }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) { c.parent = null; } }
 
 		/// <summary>Child by name or by path of names, inactive ones included.</summary>
 		public Transform Find(string name)
@@ -448,7 +402,6 @@ namespace UnityEngine
 			}
 			return current;
 		}
-		public Transform FindChild(string name) { return Find(name); }
 
 		/// <summary>This object and every descendant, depth first.</summary>
 		internal IEnumerable<GameObject> Subtree()

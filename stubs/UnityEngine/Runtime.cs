@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get { return (float)World.time; } }
 		public static float realtimeSinceStartup { get { return (float)World.realtime; } }
-		public static int frameCount { get { return World.frame; } }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -24,7 +23,6 @@ namespace UnityEngine
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 		public Touch(int fingerId, Vector2 position, TouchPhase phase)
 		{
@@ -33,7 +31,6 @@ namespace UnityEngine
 			this.phase = phase;
 			deltaPosition = Vector2.zero;
 			deltaTime = 0;
-			tapCount = 1;
 		}
 	}
 
@@ -45,24 +42,19 @@ namespace UnityEngine
 		internal static string nextInputString = "";
 		private static Touch[] _touches = new Touch[0];
 		private static bool[] buttons = new bool[3];
-		private static bool[] lastButtons = new bool[3];
 
 		public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
 		public static int touchCount { get { return _touches.Length; } }
 		public static Touch GetTouch(int index) { return _touches[index]; }
-		public static bool multiTouchEnabled = true;
 		public static Vector3 mousePosition { get; private set; }
 		public static string inputString { get; private set; } = "";
 		public static bool GetMouseButton(int button) { return buttons[button]; }
-		public static bool GetMouseButtonDown(int button) { return buttons[button] && !lastButtons[button]; }
-		public static bool GetMouseButtonUp(int button) { return !buttons[button] && lastButtons[button]; }
 
 		/// <summary>What the host set for this frame becomes the input; touches and typed text last one frame.</summary>
 		internal static void BeginFrame()
 		{
 			_touches = nextTouches;
 			nextTouches = new Touch[0];
-			lastButtons = buttons;
 			buttons = (bool[])nextButtons.Clone();
 			mousePosition = nextMouse;
 			inputString = nextInputString;
@@ -82,7 +74,6 @@ namespace UnityEngine
 			_touches = new Touch[0];
 			nextButtons = new bool[3];
 			buttons = new bool[3];
-			lastButtons = new bool[3];
 			nextMouse = mousePosition = Vector3.zero;
 			nextInputString = inputString = "";
 			GUI.clicked.Clear();
@@ -104,29 +95,19 @@ namespace UnityEngine
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-data");
 		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor; } }
 		public static bool isWebPlayer { get { return platform == RuntimePlatform.WebPlayer; } }
-		public static bool isPlaying { get { return true; } }
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get { return 0; } }
 
 		/// <summary>Loads at the end of the frame, as Unity does.</summary>
 		public static void LoadLevel(string name) { World.pendingLevel = name; }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-		public static void Quit() { Host.Quit(); }
 	}
 
 	public static class Debug
 	{
 		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Host.Print(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Host.Print("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Host.Print("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception e) { LogError(e); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void Break() { }
 	}
 
 	/// <summary>Kept in memory for the life of the process.</summary>
@@ -134,18 +115,8 @@ namespace UnityEngine
 	{
 		internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
-		public static void Save() { }
 		public static void SetInt(string key, int value) { values[key] = value; }
-		public static void SetFloat(string key, float value) { values[key] = value; }
-		public static void SetString(string key, string value) { values[key] = value; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
-		public static float GetFloat(string key, float defaultValue) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 	}
 
 	/// <summary>No drawing: a button is pressed when the host clicked its label for this frame.</summary>
@@ -154,16 +125,12 @@ namespace UnityEngine
 		internal static readonly HashSet<string> nextClicked = new HashSet<string>();
 		internal static readonly HashSet<string> clicked = new HashSet<string>();
 		public static bool Button(Rect position, string text) { return clicked.Contains(text); }
-		public static void Label(Rect position, string text) { }
-		public static void Box(Rect position, string text) { }
 	}
 
 	public static class Gizmos
 	{
-		public static Color color;
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 
 	/// <summary>The on-screen keyboard; the host types into the open one through its text and closes it with active.</summary>
@@ -172,7 +139,6 @@ namespace UnityEngine
 		public static iPhoneKeyboard current { get; private set; }
 		public string text;
 		public bool active = true;
-		public bool done;
 		public static iPhoneKeyboard Open(string text)
 		{
 			current = new iPhoneKeyboard();
@@ -183,9 +149,6 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class ContextMenu : Attribute

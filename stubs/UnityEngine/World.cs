@@ -17,7 +17,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -352,7 +351,6 @@ namespace UnityEngine
 			GameObject clone = CloneObjects(source, null, map);
 			clone.name = source.name + "(Clone)";
 			clone.transform.localPosition = source.transform.position;
-			clone.transform.localRotation = source.transform.rotation;
 			clone.transform.localScale = source.transform.lossyScale;
 			foreach (KeyValuePair<object, object> pair in map.ToArray()) {
 				if (pair.Key is Component && !(pair.Key is Transform)) {
@@ -386,7 +384,6 @@ namespace UnityEngine
 				parent.children.Add(go.transform);
 			}
 			go.transform.localPosition = source.transform.localPosition;
-			go.transform.localRotation = source.transform.localRotation;
 			go.transform.localScale = source.transform.localScale;
 			foreach (Component c in source.components) {
 				if (c is Transform || c.destroyed) {
