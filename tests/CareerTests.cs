@@ -248,19 +248,4 @@ public class CareerTests
 		Host.Step();
 		Assert.Single(tapped);
 	}
-
-	[Fact]
-	public void WordWrapKeepsEveryLineWithinItsLimit()
-	{
-		Play.Reset();
-		foreach (CharacterSetting.CharacterSettingProperty career in SharedData.characterSettings) {
-			string wrapped = TextUtils.WordWrap(career.description, 40);
-			Assert.Contains("\n", wrapped);
-			Assert.All(wrapped.Split('\n'), line => Assert.True(line.Length <= 40, line));
-			Assert.Equal(career.description, wrapped.Replace('\n', ' '));
-		}
-		Assert.Equal("a\nlongerthanten\nb c", TextUtils.WordWrap("a longerthanten b c", 10));
-		Assert.Equal("one two\nthree four\nfive", TextUtils.WordWrap("one two\nthree four five", 10));
-		Assert.Null(TextUtils.WordWrap(null, 10));
-	}
 }

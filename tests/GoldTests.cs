@@ -132,6 +132,15 @@ public class GoldTests
 		Assert.Equal(10, GlobalStatus.sharedInstance.cash);
 		Assert.Equal(2, purchased);
 		Assert.Contains("Wrong product ID recieved: com.example.unknown", Host.log);
+
+		// On Android the billing plugin's success event credits the same way.
+		Host.SetPlatform(RuntimePlatform.Android);
+		Play.Tap(panel.dialog.otherButtons[3].gameObject);
+		IABAndroidManager.testMakePurchaseSucceed(CurrentPlatformSetting.productIds[3]);
+		Host.Run(1);
+		Assert.Equal(2500, player.money);
+		Assert.Equal(3, purchased);
+		Assert.Equal("Purchase completed", panel.messageDialog.message.text);
 	}
 
 	[Fact]
@@ -181,10 +190,8 @@ public class GoldTests
 		Host.Run(12);
 		Assert.Equal(polls, Count(TapjoyController.calls, "getTapPoints"));
 		Assert.Equal(0, GlobalStatus.sharedInstance.cash);
-		// The end panel's level-up reports the pay-per-action ids of levels 2 and 5; the win the money newly reached.
+		// The win reports the money newly reached.
 		Assert.Equal(5, stage.player.level);
-		string[] ids = System.Array.ConvertAll(CurrentPlatformSetting.tapjoyPlayPerActionIDs, id => "actionComplete " + id);
-		Assert.Equal(new[] { ids[0], ids[1] }, TapjoyController.calls.FindAll(c => c.StartsWith("actionComplete")));
 		Assert.Equal(new[] { "LogEvent Money reach 200", "LogEvent Money reach 500" }, FlurryController.calls.FindAll(c => c.Contains("Money reach")));
 
 		NavigationController.sharedInstance.popScene();

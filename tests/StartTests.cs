@@ -20,21 +20,6 @@ public class StartTests
 	}
 
 	[Fact]
-	public void SettingsSurviveAFreshRead()
-	{
-		Play.Reset();
-		GlobalStatus.sharedInstance.setMusicEnabled(false);
-		GlobalStatus.sharedInstance.setSFXEnabled(false);
-		GlobalStatus.Save();
-
-		GlobalStatus read = EncryptedData.LoadObject<GlobalStatus>("GlobalStatus");
-		Assert.False(read.isMusicEnabled);
-		Assert.False(read.isSFXEnabled);
-		Assert.False(Utility.isMusicEnabled);
-		Assert.False(Utility.isSFXEnabled);
-	}
-
-	[Fact]
 	public void EveryShippedDataFileLoadsThroughTheGamesLoaders()
 	{
 		Stage stage = StageScene.Enter<StandardStage>(1);

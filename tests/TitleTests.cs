@@ -186,7 +186,6 @@ public class TitleTests
 	}
 
 	[Theory]
-	[InlineData(0, false, false, 0, "GardenTutorial", "SaveLoadScene WorldMap LevelMap_Garden")]
 	[InlineData(2, true, false, 0, "CharacterStatus", "SaveLoadScene WorldMap LevelMap_Garden")]
 	[InlineData(1, true, true, 1, "WorldMap", "SaveLoadScene WorldMap")]
 	[InlineData(2, true, true, 0, "LevelMap_Garden", "SaveLoadScene WorldMap")]

@@ -41,12 +41,11 @@ namespace UnityEngine
 		}
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	public class AnimationClip : Object
 	{
 		public float length;
-		public WrapMode wrapMode;
 	}
 
 	public class AnimationState
@@ -62,26 +61,22 @@ namespace UnityEngine
 	}
 
 	/// <summary>Named clips with lengths; playing only advances their time, no pose is animated.</summary>
-	public class Animation : Behaviour, IEnumerable<AnimationState>
+	public class Animation : Behaviour
 	{
 		public List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
-		public WrapMode wrapMode;
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
-		public IEnumerator<AnimationState> GetEnumerator() { return states.GetEnumerator(); }
-		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return states.GetEnumerator(); }
 
 		public void AddClip(AnimationClip clip, string name)
 		{
 			clip.name = name;
 			states.RemoveAll(s => s.name == name);
-			states.Add(new AnimationState { name = name, clip = clip, wrapMode = clip.wrapMode });
+			states.Add(new AnimationState { name = name, clip = clip });
 		}
 
 		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 
-		public bool isPlaying { get { return states.Any(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
 		public bool Play() { return clip != null && Play(clip.name); }
@@ -111,8 +106,7 @@ namespace UnityEngine
 					continue;
 				}
 				s.time += Time.deltaTime * s.speed;
-				WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
-				if (mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever && s.time >= s.length) {
+				if (s.wrapMode != WrapMode.Loop && s.time >= s.length) {
 					s.enabled = false;
 					s.time = 0;
 				}
@@ -145,14 +139,12 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 	}
 
 	/// <summary>Counts what it emits.</summary>
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
-		public bool enabled = true;
 		public int emitted;
 		public void Emit() { emitted++; }
 	}

@@ -1,5 +1,5 @@
 // The host's own API (not Unity's): what the Unity player would do around the game — frames, input,
-// screen, platform, paths, pause/quit — and a reset of the whole world between tests.
+// platform, pause/quit — and a reset of the whole world between tests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,9 +69,7 @@ namespace StandIn
 		public static void SetInputString(string typed) { Input.nextInputString = typed; }
 		/// <summary>GUI.Button with this label is pressed in the next frame.</summary>
 		public static void ClickGUI(string label) { GUI.nextClicked.Add(label); }
-		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 		public static void SetPlatform(RuntimePlatform platform) { Application.platform = platform; }
-		public static void SetPersistentDataPath(string path) { Application.persistentDataPath = path; }
 
 		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused, true); }
 		public static void Quit() { SendToAll("OnApplicationQuit", null, false); }

@@ -25,7 +25,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return o is Object && this == (Object)o; }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -85,9 +84,7 @@ namespace UnityEngine
 		internal bool isAsset;
 		internal bool keepOnLoad;
 		public string tag = "Untagged";
-		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool isAsset)
 		{
@@ -171,7 +168,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() where T : Component { return components.OfType<T>().Where(c => !c.destroyed).ToArray(); }
-		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 		public T GetComponentInChildren<T>() where T : Component
 		{
 			T[] all = GetComponentsInChildren<T>();
@@ -238,21 +234,13 @@ namespace UnityEngine
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject.transform; } }
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-		public Animation animation { get { return _gameObject.animation; } }
 		public AudioSource audio { get { return _gameObject.audio; } }
 		public Renderer renderer { get { return _gameObject.renderer; } }
 		public ParticleEmitter particleEmitter { get { return _gameObject.particleEmitter; } }
 
 		public T GetComponent<T>() where T : Component { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() where T : Component { return _gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return _gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return _gameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
 
@@ -331,13 +319,9 @@ namespace UnityEngine
 			return World.StartCoroutine(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) { World.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { World.StopCoroutines(this, null); }
 
-		public void Invoke(string methodName, float time) { World.invokes.Add(new World.InvokeEntry(this, methodName, time, -1)); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { World.invokes.Add(new World.InvokeEntry(this, methodName, time, repeatRate)); }
-		public void CancelInvoke() { World.invokes.RemoveAll(e => e.owner == (object)this); }
 		public void CancelInvoke(string methodName) { World.invokes.RemoveAll(e => e.owner == (object)this && e.method == methodName); }
-		public bool IsInvoking(string methodName) { return World.invokes.Any(e => e.owner == (object)this && e.method == methodName); }
 	}
 
 	public sealed class Transform : Component, IEnumerable
@@ -386,8 +370,6 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation) { position += translation; }
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		/// <summary>Child by name or by path of names, inactive ones included.</summary>

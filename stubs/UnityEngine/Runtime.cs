@@ -15,7 +15,7 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return (float)World.realtime; } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch
 	{
@@ -44,8 +44,6 @@ namespace UnityEngine
 		private static bool[] buttons = new bool[3];
 
 		public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
-		public static int touchCount { get { return _touches.Length; } }
-		public static Touch GetTouch(int index) { return _touches[index]; }
 		public static Vector3 mousePosition { get; private set; }
 		public static string inputString { get; private set; } = "";
 		public static bool GetMouseButton(int button) { return buttons[button]; }
@@ -87,7 +85,7 @@ namespace UnityEngine
 		public static int height = 960;
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, WebPlayer }
+	public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, WebPlayer }
 
 	public static class Application
 	{
@@ -96,7 +94,6 @@ namespace UnityEngine
 		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor; } }
 		public static bool isWebPlayer { get { return platform == RuntimePlatform.WebPlayer; } }
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get { return 0; } }
 
 		/// <summary>Loads at the end of the frame, as Unity does.</summary>
 		public static void LoadLevel(string name) { World.pendingLevel = name; }

@@ -313,7 +313,7 @@ namespace UnityEngine
 				Host.sceneBuilder(level);
 			}
 			foreach (MonoBehaviour b in LiveBehaviours()) {
-				Safe(() => Messages.Call(b, "OnLevelWasLoaded", Application.loadedLevel, true));
+				Safe(() => Messages.Call(b, "OnLevelWasLoaded", null, false));
 			}
 		}
 
@@ -376,7 +376,6 @@ namespace UnityEngine
 			GameObject go = new GameObject(source.name);
 			go.activeSelf = source.activeSelf;
 			go.tag = source.tag;
-			go.layer = source.layer;
 			map[source] = go;
 			map[source.transform] = go.transform;
 			if (parent != null) {

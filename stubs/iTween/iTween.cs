@@ -31,9 +31,7 @@ public class iTween : MonoBehaviour {
 	
 	public static void MoveBy(GameObject target, Hashtable args) {
 		Vector3 amount = args.Contains("amount") ? (Vector3)args["amount"] : Vector3.zero;
-		if (args.Contains("x")) amount.x = Convert.ToSingle(args["x"]);
 		if (args.Contains("y")) amount.y = Convert.ToSingle(args["y"]);
-		if (args.Contains("z")) amount.z = Convert.ToSingle(args["z"]);
 		Launch(target, Kind.MoveBy, Vector3.zero, amount, args);
 	}
 	
