@@ -27,6 +27,7 @@ public class EndStagePanel : MonoBehaviour
 	
 	protected float initExpRatio;
 	protected float expGainRatio;
+	protected float expFinalRatio;
 	
 	protected bool isAnimating;
 	
@@ -161,6 +162,7 @@ public class EndStagePanel : MonoBehaviour
 		}
 		
 		expGainRatio = 0f;
+		expFinalRatio = currExpReq == 0f ? 1f : currExp / currExpReq;
 		if(currExpReq != 0f)
 		{
 			// Gain across levels, as whole bars: the rest of the first bar, the part of the final
@@ -254,10 +256,9 @@ public class EndStagePanel : MonoBehaviour
 		
 		Vector3 scale = expBarShadow.scale;
 		
-		// Skipping jumps to the fraction of the gain still left; a whole number left counts as a
-		// full bar and shows level up.
-		float expMoveTo = expGainRatio % 1f;
-		if(expMoveTo == 0f) expMoveTo = 1f;
+		// Skipping jumps to where the animation ends: the final level's fill; a full bar shows
+		// level up.
+		float expMoveTo = expFinalRatio;
 		
 		scale.x = (1f - expMoveTo) * expBarLength;
 		expBarShadow.scale = scale;

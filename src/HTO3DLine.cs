@@ -24,14 +24,14 @@ public class HTO3DLine : HitTestObject3D {
 	public HTO3DLine(Transform refTransform, Vector3 fromPoint, Vector3 toPoint, float width)
 	: base(refTransform) {
 		this.width = width;
+		// Z is dropped so the test stays in the XY plane, whatever depth the end points had.
+		fromPoint.z = 0.0f;
+		toPoint.z = 0.0f;
 		// A zero length segment is refused because FromToRotation would get a zero vector.
 		this.distant = Vector3.Distance(fromPoint, toPoint);
 		if(distant == 0.0f) {
 			throw new Exception("Zero length line");
 		}
-		// Z is dropped so the test stays in the XY plane, whatever depth the end points had.
-		fromPoint.z = 0.0f;
-		toPoint.z = 0.0f;
 		origin = fromPoint;
 		toPoint -= origin;
 		

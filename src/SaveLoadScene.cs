@@ -219,7 +219,7 @@ public class SaveLoadScene : MonoBehaviour {
 			NavigationController.sharedInstance.pushSceneName(SharedData.getZoneSceneName());
 			NavigationController.sharedInstance.goScene("CharacterStatus");
 		} else if (SharedData.selectedZoneIndex > 0) {
-			NavigationController.sharedInstance.goScene("WorldMap");
+			NavigationController.sharedInstance.popScene();
 		} else
 			NavigationController.sharedInstance.goScene(SharedData.getZoneSceneName());
 	}

@@ -218,6 +218,12 @@ public class CareerTests
 		Play.Tap(button.gameObject);
 		Assert.Equal(2, tapped.Count);
 		Assert.NotSame(old, DefaultUIGestureRecognizer.sharedInstance);
+
+		// A line's hit area ignores depth: its length and ends are those in the XY plane.
+		HTO3DLine line = new HTO3DLine(new Vector3(0, 0, 3), new Vector3(1, 1, -2), 0.1f);
+		Assert.True(line.hitTest(new Vector3(1, 1, 0)));
+		Assert.False(line.hitTest(new Vector3(1.2f, 1.2f, 0)));
+		Assert.Throws<System.Exception>(() => new HTO3DLine(new Vector3(1, 1, 0), new Vector3(1, 1, 5), 0.1f));
 	}
 
 	[Fact]

@@ -11,6 +11,8 @@ public static class StageScene
 {
 	public static StandardStage stage;
 	public static StageCharacter character;
+	// A scene's camera stands off the origin.
+	public static readonly Vector3 cameraAt = new Vector3(0.1f, 0.05f, -10);
 
 	// Boots, makes a Hammer player saved in slot 0 (setup may change him), selects zone 0's level and goes
 	// to its scene as the level map does; returns the scene's stage once its Start ran and taps reach it.
@@ -40,7 +42,7 @@ public static class StageScene
 	// Builds the scene (camera too); the Starts run next frame, the character's before the stage's.
 	public static T Build<T>() where T : StandardStage
 	{
-		Play.MakeCamera();
+		Play.MakeCamera().transform.position = cameraAt;
 		Transform frame = Make("attackableFrame", null, Vector3.zero).transform;
 		for (int i = 0; i < 9; i++) {
 			Make("pt" + i, frame, new Vector3(0.4f * (i % 3 - 1), 0.4f * (i / 3 - 1), 0));
@@ -215,6 +217,11 @@ public class StageTests
 		Assert.Equal(Utility.displayTime(s.getGameDuration()), panel.time.text);
 		Assert.Equal("20", panel.exp.text);
 		Assert.Equal("MEET GRADE B:", panel.gradeName.text);
+		// A tap before the bar has filled skips to where it ends, 25 of 50 exp and no level up.
+		Host.Run(0.2f);
+		Play.Tap(GameObject.Find("exit"));
+		Assert.Equal(0.5f * panel.expBarLength, panel.expBarShadow.scale.x, 4);
+		Assert.False(panel.levelUp.gameObject.active);
 		Host.Run(3);
 		Play.Tap(GameObject.Find("exit"));
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "LevelMap_Garden", 3));
@@ -248,7 +255,9 @@ public class StageTests
 		Assert.Equal(before - 2, armor(), 1);
 		Host.Run(0.1f);
 		Assert.InRange(s.beingDamagedVFX.sprite.color.a, 0.2f, 0.8f);
-		Assert.NotEqual(Vector3.zero, Camera.main.transform.position);
+		// The camera shakes and the UI, parented to it where it stood, shakes with it.
+		Assert.NotEqual(cameraAt, Camera.main.transform.position);
+		Assert.Equal(Camera.main.transform.position - cameraAt, s.ui.position);
 		Assert.True(Host.RunUntil(() => !e.getIsBlocking(), 1.1f));
 		TapHole(hole);
 		Assert.Equal(10, e.hp);
@@ -368,7 +377,7 @@ public class StageTests
 		}
 		Host.Step();
 		Assert.Equal(0.5f, Time.timeScale);
-		Assert.NotEqual(Vector3.zero, Camera.main.transform.position);
+		Assert.NotEqual(cameraAt, Camera.main.transform.position);
 		Assert.Equal(3, kills);
 		Assert.False(s.pauseBtn.active);
 		Host.Run(0.9f);

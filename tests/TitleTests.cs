@@ -187,7 +187,7 @@ public class TitleTests
 
 	[Theory]
 	[InlineData(2, true, false, 0, "CharacterStatus", "SaveLoadScene WorldMap LevelMap_Garden")]
-	[InlineData(1, true, true, 1, "WorldMap", "SaveLoadScene WorldMap")]
+	[InlineData(1, true, true, 1, "WorldMap", "SaveLoadScene")]
 	[InlineData(2, true, true, 0, "LevelMap_Garden", "SaveLoadScene WorldMap")]
 	public void ContinueLoadsTheLatestAndRoutes(int slot, bool firstPassed, bool inventoryDone, int zone, string level, string stack)
 	{

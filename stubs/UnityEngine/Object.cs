@@ -346,6 +346,7 @@ namespace UnityEngine
 				}
 				Vector3 ps = value == null ? Vector3.one : value.lossyScale;
 				localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+				position = pos;
 			}
 		}
 
