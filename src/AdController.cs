@@ -19,6 +19,7 @@ public class AdController : MonoBehaviour {
 		if (FindObjectsOfType(typeof(AdController)).Length > 1)
 		{
 			Debug.LogWarning("More than 1 ad controller, delete self one");
+			Destroy(gameObject);
 			return;
 		}
 		DontDestroyOnLoad(gameObject);

@@ -83,6 +83,7 @@ public class BonusEnemy : Enemy
     {
         base.showUp();
         this.isDismissed = false;
+        this.isWarning = false;
         enemyAnimation.receiveEvent("showUp");
         dismissDelayTime = 0;
     }

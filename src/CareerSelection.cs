@@ -150,7 +150,7 @@ public class CareerSelection : MonoBehaviour
         float focusRatio = -localContentPos.x / diffX;
         List<CareerIndex> careerIndexes = Player.careerIndexes;
         for (int i = 0; i < careerIndexes.Count; i++) {
-            float ratio = Mathf.Abs(focusRatio - i) / spriteFocusAnimationDiffX;
+            float ratio = Mathf.Abs(focusRatio - i) * diffX / spriteFocusAnimationDiffX;
             if (ratio <= 1) {
                 characterSprites[i].scale = Vector3.Lerp(finalScale, initScale, ratio);
                 characterSprites[i].color = Color.Lerp(finalColor, initColor, ratio);

@@ -84,6 +84,10 @@ public class Dialog : MonoBehaviour{
 	}
 	
 	private void onUITapped(GestureRecognizer sender, HitTestObject targetHTO, TouchEvent touch, Vector2 fromPos) {
+		// While the dialog closes, the tapped button is kept for delayHide to report.
+		if(selectedIndex >= 0 && !yesButton.enabled) {
+			return;
+		}
 		selectedIndex = -1;
 		if(targetHTO == yesButton.hto) {
 			selectedIndex = 1;

@@ -20,7 +20,7 @@ public class EnemyInfoPanel : MonoBehaviour
 		DefaultUIGestureRecognizer.sharedInstance.onHTOTapped += onHTOTapped;
 	}
 	
-	public void OnDestory()
+	public void OnDestroy()
 	{
 		DefaultUIGestureRecognizer.sharedInstance.onHTOTapped -= onHTOTapped;
 	}

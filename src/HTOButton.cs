@@ -101,10 +101,12 @@ public class HTOButton : MonoBehaviour {
 			break;
 		}
 		
-		isHTOInGR = (hto != null);
-		if(isHTOInGR) {
+		if(hto != null) {
 			hto.name = name;
-			// Registers right away, even before Start or while disabled.
+		}
+		// Registers right away, even before Start, but not while disabled: OnEnable registers it then.
+		isHTOInGR = (hto != null) && enabled && gameObject.active;
+		if(isHTOInGR) {
 			DefaultUIGestureRecognizer.sharedInstance.addHitTestObject(hto);
 		}
 	}

@@ -67,7 +67,10 @@ public class KeyboardController : MonoBehaviour {
 							}
 						}
 			            else if(c == "\n"[0]) { /* Enter */
+			            	// The text so far is reported before the stop; what follows Enter is dropped.
+			            	delegateCallback("onKeyboardValueDidChange");
 			            	stopGettingInput();
+			            	break;
 			            }
 						else if(lengthMax < 0 || _text.Length < lengthMax) {
 		            		_text += c;

@@ -33,6 +33,10 @@ public class LoadScene2 : MonoBehaviour {
     /// Starts false, so the first scene skips the closing animation.
     /// </summary>
     private bool isLoading = false; // in each loaded level this value needs to be false...(at first)
+    /// <summary>
+    /// True while a load waits for the loading animation; a second request in that time is dropped.
+    /// </summary>
+    private bool isDelayingLoad = false;
 	
     public static void LoadLevel (string name) {
         if (sharedInstance == null) {
@@ -74,6 +78,9 @@ public class LoadScene2 : MonoBehaviour {
 
  	#region private
     public void loadLevel (string name) {
+        if (isDelayingLoad) {
+            return;
+        }
         if (!isLoading) {
             // Speed is 1/timeScale so the clip plays in real time even when slowed; timeScale 0
             // would break this.
@@ -91,12 +98,14 @@ public class LoadScene2 : MonoBehaviour {
     }
 
     private void delayLoadLevel(string name, float duration) {
+        isDelayingLoad = true;
         // WaitForSeconds counts scaled time, so the wait is scaled to match the clip length.
         StartCoroutine(_delayLoadLevel(name, duration * Time.timeScale));
     }
 	
     private IEnumerator _delayLoadLevel (string name, float duration) {
         yield return new WaitForSeconds(duration);
+        isDelayingLoad = false;
         isLoading = true; // to prevent double
         Application.LoadLevel(name);
         yield break;

@@ -28,7 +28,7 @@ public class LocalResources : MonoBehaviour {
 		}
     }
 	
-	private void onDestroy() {
+	private void OnDestroy() {
 		if(_sharedInstance == this) {
 			_sharedInstance = null;
 		}

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 /// <summary>
 /// Plays clips with their own pitch by adding one AudioSource per call and destroying it once the
-/// clip's length has passed.
+/// clip has played through at that pitch.
 /// </summary>
 public class SFXManager : MonoBehaviour
 {
@@ -51,7 +51,8 @@ public class SFXManager : MonoBehaviour
 		source.clip = audioClip;
 
 		sources.Add(source);		
-		lengths.Add(audioClip.length);
+		// A pitch below 1 plays slower, so the clip lasts its length divided by the pitch.
+		lengths.Add(audioClip.length / pitch);
 		startTime.Add(Time.realtimeSinceStartup);
 		
 		source.Play();

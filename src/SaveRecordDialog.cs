@@ -21,6 +21,11 @@ public class SaveRecordDialog : MonoBehaviour {
 			noSave.active = false;
 			TK2DUtility.sharedInstance.changeSprite(bg, "titlescreen_ui_e");
 			corners.SetActiveRecursively(true);
+			// Shown again, as an earlier empty-slot setup or the row it was cloned from may have
+			// hidden them.
+			icon.gameObject.active = true;
+			lv.gameObject.active = true;
+			zone.gameObject.active = true;
 			TK2DUtility.sharedInstance.changeSprite(icon, player.getCharacterSetting().iconSpriteName);
 			lv.text = player.levelName;
 			lv.Commit();

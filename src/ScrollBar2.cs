@@ -194,7 +194,7 @@ public class ScrollBar2 : MonoBehaviour {
 	
 	//return the content location relative to the frame
 	public Vector3 localContentPos(){
-		return content.position - new Vector3(_frame.x,_frame.y,0);
+		return content.localPosition - new Vector3(_frame.x,_frame.y,0);
 	}
 	#endregion
 	
@@ -320,7 +320,10 @@ public class ScrollBar2 : MonoBehaviour {
 		}
 		
 		setTargetScrollPosAnimated(nearestPoint,true);
-		scrollState = ScrollState_Snap;
+		//already on the point: setTargetScrollPosAnimated has stopped the move
+		if(scrollState == ScrollState_Animate){
+			scrollState = ScrollState_Snap;
+		}
 
 		if(onScrollBarSnappingTo != null){
 			onScrollBarSnappingTo(this,snapPoints.IndexOf(nearestPoint));

@@ -141,6 +141,9 @@ public class ScrollSelectPanel : MonoBehaviour {
 	
 		DefaultUIGestureRecognizer.sharedInstance.onHTOTapped -= onUITapped;
 		DefaultUIGestureRecognizer.sharedInstance.onHTOTapped -= onSelectGameUnitSlotUITapped;
+		if(owner != null) {
+			owner.onUIEnabledChange -= setUIEnabled;
+		}
 	}
 	
 	private void onUITapped(HitTestObject targetHTO) {

@@ -10,12 +10,14 @@ public class SettingPanel : MonoBehaviour {
 			sfxOff;
 	
 	/// <summary>
-	/// Tap handling only starts after Start, so the first OnEnable before Start does not subscribe.
+	/// Tap handling only starts after Start, so the first OnEnable before Start does not subscribe;
+	/// Start then does it.
 	/// </summary>
 	protected bool isStarted = false;
 	
 	public void Start() {
 		isStarted = true;
+		OnEnable();
 	}
 	
 	protected void OnEnable () {

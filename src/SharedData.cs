@@ -58,8 +58,7 @@ public class SharedData
         {
             return;
         }
-        // Saves currentPlayer rather than the argument.
-        SaveVersionController.SaveObject<Player>(playerSaveRecordKey(player.saveIndex), currentPlayer);
+        SaveVersionController.SaveObject<Player>(playerSaveRecordKey(player.saveIndex), player);
     }
 
     public static bool isSaveRecordExist(int index)

@@ -12,7 +12,7 @@ public class StageCharacter : MonoBehaviour
 	
 	public static int SpriteIndex_Char = 0;
 	public static int SpriteIndex_Weapon = 1;
-	public static int SpriteIndex_Armor = 3;
+	public static int SpriteIndex_Armor = 2;
 	public static int State_Idle = 0;
 	public static int State_Attack = 1;
 	
@@ -189,7 +189,9 @@ public class StageCharacter : MonoBehaviour
 	
 	protected void OnDestroy()
 	{
-		
+		Stage.onStageStart -= onStageStart;
+		if(stage != null && stage.attacker != null)
+			stage.attacker.onAttackerAttack -= onAttackerAttack;
 	}
 	
 	public void setState(int tarState)

@@ -287,7 +287,10 @@ public class StandardEnemyAnimation : EnemyAnimation {
 	
 	public override void setSpeed(float speed) {
 		// Only the idle clip's speed is changed, and the clip name is fixed here rather than taken
-		// from getAnimationName.
-		animationGO.animation["idle"].speed = speed;
+		// from getAnimationName; an animation without an idle clip has nothing to change.
+		AnimationState ast = animationGO.animation["idle"];
+		if (ast != null) {
+			ast.speed = speed;
+		}
 	}
 }

@@ -380,14 +380,17 @@ public class StandardStage : Stage
 	}
 	
 	/// <summary>
-	/// The base generator restart is held back until the restart animation's clip length has
-	/// passed.
+	/// The restart animation is shown and played, and the base generator restart is held back
+	/// until its clip length has passed.
 	/// </summary>
 	protected IEnumerator animateGeneratorRestart()
 	{
 		Utility.playOneShot("RPGStory_Earthquake_v1");
 		shakeCamera(true, new Vector3(0.1f, 0.1f, 0), 5);
+		generatorRestartAnimation.SetActiveRecursively(true);
+		generatorRestartAnimation.animation.Play();
 		yield return new WaitForSeconds(generatorRestartAnimation.animation.clip.length);
+		generatorRestartAnimation.SetActiveRecursively(false);
 		
 		base.restartGenerator();
 	}

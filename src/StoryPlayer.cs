@@ -84,9 +84,8 @@ void Update () {
 		}
 
 		textTimePassed += Time.deltaTime;
-		// Index 0 is excluded by the > 0 test, so the first caption is only replaced, not hidden
-		// by timeout.
-		if (displayingTextIndex > 0 && textTimePassed >= textTimes[displayingTextIndex]+textDuration) {
+		// A shown caption, the first one included, is hidden textDuration after its time.
+		if (displayingTextIndex >= 0 && textTimePassed >= textTimes[displayingTextIndex]+textDuration) {
 			textWrapper.SetActiveRecursively(false);
 			displayingTextIndex = -1;
 		}

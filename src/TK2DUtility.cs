@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// Lazily created singleton; not a component, so it has no scene lifetime.
@@ -76,7 +77,12 @@ public class TK2DUtility {
 		toSprite.transform.parent = fromSprite.transform.parent;
 		
 		// Destroy is deferred to frame end, so the children are moved before the old object goes.
+		// They are listed first, since moving one while walking the transform would skip the next.
+		List<Transform> children = new List<Transform>();
 		foreach(Transform child in fromSprite.transform) {
+			children.Add(child);
+		}
+		foreach(Transform child in children) {
 			child.parent = toSprite.transform;
 		}
 		

@@ -40,13 +40,19 @@ public class ZoneClearIndicator : MonoBehaviour {
 		}
 		else
 		{
-			// The first clear of the required level marks the zone passed and saves before the
-			// animation plays, so the clear is kept even if the animation is interrupted.
+			// The first clear of the required level marks the zone passed, unlocks the next one and
+			// saves before the animation plays, so the clear is kept even if the animation is
+			// interrupted.
 			if(currentZone.levelStatusList[this.requiredLevel].isPassed)
 			{
 				levelMap.setInputEnable(false);
 				
 				currentZone.isPassed = true;
+				
+				// The next zone is unlocked, capped at the last zone, so clearing the final zone
+				// leaves the index on itself.
+				int zoneIndexMax = SharedData.currentPlayer.zoneStatusList.Count - 1;
+				SharedData.currentPlayer.latestZoneIndex = Mathf.Min(zoneIndexMax, zoneIndex + 1);
 				
 				SharedData.savePlayer(SharedData.currentPlayer);
 
@@ -76,11 +82,6 @@ public class ZoneClearIndicator : MonoBehaviour {
 		TK2DUtility.sharedInstance.changeSprite(indicatingSprite, clearSpriteName);
 		
 		yield return new WaitForSeconds(1);
-
-		// The next zone is unlocked, capped at the last zone, so clearing the final zone leaves
-		// the index on itself.
-		int zoneIndexMax = SharedData.currentPlayer.zoneStatusList.Count - 1;
-		SharedData.currentPlayer.latestZoneIndex = Mathf.Min(zoneIndexMax, zoneIndex + 1);
 		
 		// open story scene
 		StoryScene.prefabName = SharedData.getCharacterSetting(SharedData.currentPlayer.career).prefix

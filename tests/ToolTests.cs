@@ -157,9 +157,9 @@ public class ToolTests
 		k.startGettingInput(r, "ab");
 		Host.SetInputString("cd\b");
 		Host.Step();
-		Host.SetInputString("x\n");
+		Host.SetInputString("x\ny");
 		Host.Step();
-		Assert.Equal(new[] { "ab", "stop" }, r.heard);
+		Assert.Equal(new[] { "ab", "abx", "stop" }, r.heard);
 		Assert.Equal("abx", k.text);
 		Assert.False(k.isGettingInput);
 	}
@@ -253,15 +253,16 @@ public class ToolTests
 	{
 		Play.Reset();
 		AudioClip clip = new AudioClip { length = 0.5f };
-		Utility.playOneShotWithPitch(clip, 1.5f);
+		Utility.playOneShotWithPitch(clip, 0.5f);
 		SFXManager sfx = Utility.sfxManager;
 		Assert.Same(Camera.main.transform, sfx.transform.parent);
 		AudioSource source = sfx.GetComponents<AudioSource>().Single();
-		Assert.Equal(1.5f, source.pitch);
+		Assert.Equal(0.5f, source.pitch);
 		Assert.True(source.isPlaying);
 		Assert.Same(clip, source.clip);
 		Time.timeScale = 0;
-		Host.Run(0.4f);
+		// At half pitch the clip plays for twice its length.
+		Host.Run(0.9f);
 		Assert.Single(sfx.GetComponents<AudioSource>());
 		Host.Run(0.2f);
 		Assert.Empty(sfx.GetComponents<AudioSource>());
