@@ -118,6 +118,8 @@ public class CareerTests
 		Assert.Equal(hammer.name, nameText.committedText);
 		Assert.Equal(TextUtils.WordWrap(hammer.description, 40), descriptionText.committedText);
 		Assert.Equal("Choose", okText.committedText);
+		// The focus fades over two careers, so the next one is halfway to the unfocused look.
+		Assert.Equal(0.8f, GameObject.Find("CareerSelection").GetComponent<CareerSelection>().characterSprites[1].scale.x, 4);
 
 		Play.Tap(GameObject.Find("ok btn"));
 		Arrive("StoryScene");

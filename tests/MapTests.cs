@@ -304,6 +304,7 @@ public class MapTests
 		OpenLevelMap();
 		Assert.True(player.zoneStatusList[0].isPassed);
 		Assert.True(SharedData.loadPlayer(0).zoneStatusList[0].isPassed);
+		Assert.Equal(1, SharedData.loadPlayer(0).latestZoneIndex);
 
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "StoryScene", 10));
 		Assert.Equal("KaedenGardenStoryEnd", StoryScene.prefabName);

@@ -17,6 +17,16 @@ public class StartTests
 		Assert.NotNull(Object.FindObjectOfType(typeof(PurchaseManager)));
 		Assert.NotNull(Object.FindObjectOfType(typeof(AdController)));
 		Assert.Contains(FlurryController.calls, c => c == "onStartSession");
+
+		// Once the gear has opened, a second load asked for while it closes in again is dropped.
+		Host.Run(1.5f);
+		System.Collections.Generic.List<string> loads = new System.Collections.Generic.List<string>();
+		Host.sceneBuilder += level => loads.Add(level);
+		NavigationController.sharedInstance.goScene("WorldMap");
+		Host.Step();
+		NavigationController.sharedInstance.goScene("careerSelection");
+		Host.Run(3);
+		Assert.Equal(new[] { "WorldMap" }, loads);
 	}
 
 	[Fact]
