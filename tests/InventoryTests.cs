@@ -376,5 +376,10 @@ public class InventoryTests
 		Assert.True(sheet.gameObject.active);
 		Assert.Equal("---/---", Shown(sheet.expText));
 		Assert.Equal(2, sheet.expBar.scale.x);
+
+		// Once the manage panel is gone, the screen's UI toggles no longer reach it.
+		UnityEngine.Object.Destroy(manage.gameObject);
+		Host.Step();
+		Assert.DoesNotContain(status.onUIEnabledChange?.GetInvocationList() ?? new Delegate[0], d => d.Target == (object)manage);
 	}
 }

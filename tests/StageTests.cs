@@ -190,7 +190,10 @@ public class StageTests
 		Enter<StandardStage>(1, p => p.exp = 5);
 		Host.Run(3);
 		Assert.Empty(Enemies());
+		EnemyInfoPanel info = Find<EnemyInfoPanel>();
 		Play.Tap(GameObject.Find("ok btn"));
+		// The panel's tap handler goes with it.
+		Assert.DoesNotContain(DefaultUIGestureRecognizer.sharedInstance.onHTOTapped?.GetInvocationList() ?? new Delegate[0], d => d.Target == (object)info);
 		int kills = 0;
 		s.didEnemyDie += e => kills++;
 		// A slow player: enemies are held from attacking while he waits, so his time makes grade B.
