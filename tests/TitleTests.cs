@@ -43,8 +43,9 @@ public class TitleTests
 		record.zone = Add<tk2dTextMesh>("zone", r);
 		Button("back", panel, 0, -0.9f, 0.4f, 0.1f);
 
-		// The panel starts before its dialog hides it, so it listens from its first showing.
-		Transform settings = Obj("setting panel", null, 0, 0).transform;
+		// The panel sits in its dialog, which hides it before the panel starts.
+		Dialog settingDialog = ((GameObject)Object.Instantiate(Resources.Load("Dialog"))).GetComponent<Dialog>();
+		Transform settings = Obj("setting panel", settingDialog.transform, 0, 0).transform;
 		SettingPanel setting = settings.gameObject.AddComponent<SettingPanel>();
 		HTOButton[] b = new HTOButton[4];
 		string[] names = { "music on", "music off", "sfx on", "sfx off" };
@@ -53,8 +54,6 @@ public class TitleTests
 			b[i].gameObject.AddComponent<tk2dSprite>();
 		}
 		setting.musicOn = b[0]; setting.musicOff = b[1]; setting.sfxOn = b[2]; setting.sfxOff = b[3];
-		Dialog settingDialog = ((GameObject)Object.Instantiate(Resources.Load("Dialog"))).GetComponent<Dialog>();
-		settings.parent = settingDialog.transform;
 
 		HTOButton tapToStart = Button("tap to start", null, 0, -0.6f, 1.2f, 0.3f);
 		GameObject separate = Button("separate", null, 0, 0, 2, 2).gameObject;
@@ -159,7 +158,9 @@ public class TitleTests
 		Assert.False(title.separateButton.active);
 		Assert.True(SharedData.isSaveRecordExist(2));
 		TapAndWait(rows[2].deleteBtn, 0.6f);
-		TapAndWait(confirm.yesButton.gameObject, 0.5f);
+		// A tap elsewhere while the dialog closes keeps the yes.
+		Play.Tap(confirm.yesButton.gameObject);
+		TapAndWait(title.separateButton, 0.5f);
 		Assert.False(SharedData.isSaveRecordExist(2));
 		Assert.True(rows[2].noSave.active);
 		Assert.False(rows[2].deleteBtn.active);
@@ -183,6 +184,12 @@ public class TitleTests
 		Assert.Equal(new[] { "SaveLoadScene", "WorldMap", "LevelMap_Garden" }, NavigationController.sharedInstance.sceneNameStack);
 		Assert.Equal(CareerIndex.Hammer, SharedData.currentPlayer.career);
 		Assert.Equal(0, StoredStatus().latestSaveIndex);
+
+		// Saving a player other than the current one stores that player.
+		Player other = new Player(CareerIndex.Magic);
+		other.saveIndex = 2;
+		SharedData.savePlayer(other);
+		Assert.Equal(CareerIndex.Magic, SharedData.loadPlayer(2).career);
 	}
 
 	[Theory]
