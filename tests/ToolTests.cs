@@ -81,6 +81,7 @@ public class ToolTests
 		Play.Reset();
 		Camera.main.orthographicSize = 5;	// 96 pixels a unit
 		ScrollBar2 bar = new GameObject("bar").AddComponent<ScrollBar2>();
+		bar.transform.position = new Vector3(3, 1, 0);	// off the origin
 		bar.init(new Rect(0, 0, 2, 2), new Vector2(12, 2), 1);
 		bool stopped = false;
 		bar.didScrollBarStopMoving = b => stopped = true;
@@ -102,6 +103,21 @@ public class ToolTests
 		Assert.Equal(0, bar.content.localPosition.y);
 		Host.Run(0.5f);
 		Assert.Equal(x, bar.content.localPosition.x);
+		Assert.Equal(new Vector3(x, 0, 0), bar.localContentPos());	// frame origin is 0,0
+	}
+
+	[Fact]
+	public void SwapSpriteMovesEveryChildOntoTheNewSpriteBeforeTheOldGoes()
+	{
+		Play.Reset();
+		tk2dSprite from = new GameObject("old").AddComponent<tk2dSprite>();
+		tk2dSprite to = new GameObject("new").AddComponent<tk2dSprite>();
+		GameObject[] kids = { Child(from.transform, 1, 0), Child(from.transform, 2, 0), Child(from.transform, 3, 0) };
+		TK2DUtility.sharedInstance.swapSprite(from, to);
+		Host.Step();
+		Assert.True(from == null);
+		Assert.All(kids, k => Assert.False(k == null));
+		Assert.All(kids, k => Assert.Same(to.transform, k.transform.parent));
 	}
 
 	[Fact]

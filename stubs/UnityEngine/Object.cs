@@ -371,7 +371,13 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation) { position += translation; }
 
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+		/// <summary>Live, as Unity's: walks the child indices, so moving a child away skips the next.</summary>
+		public IEnumerator GetEnumerator()
+		{
+			for (int i = 0; i < children.Count; i++) {
+				yield return children[i];
+			}
+		}
 
 		/// <summary>Child by name or by path of names, inactive ones included.</summary>
 		public Transform Find(string name)
