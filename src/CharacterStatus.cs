@@ -197,9 +197,10 @@ public class CharacterStatus : MonoBehaviour
         foreach (HTOButton button in otherButtons) {
             button.enabled = isUIEnabled;
         }
-        // This is called without a null check, so a listener must be attached before this method
-        // runs.
-        onUIEnabledChange(isEnabled);
+        // A manage panel that has gone no longer listens, so there may be no listener left.
+        if (onUIEnabledChange != null) {
+            onUIEnabledChange(isEnabled);
+        }
     }
     
     protected void startTutorial() {

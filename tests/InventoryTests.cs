@@ -380,6 +380,7 @@ public class InventoryTests
 		// Once the manage panel is gone, the screen's UI toggles no longer reach it.
 		UnityEngine.Object.Destroy(manage.gameObject);
 		Host.Step();
+		Tap("get gp");
 		Assert.DoesNotContain(status.onUIEnabledChange?.GetInvocationList() ?? new Delegate[0], d => d.Target == (object)manage);
 	}
 }
