@@ -1,4 +1,4 @@
-// Skills (job 9) and the tutorial stage (job 10), in scenes built by StageScene (StageTests.cs).
+// Skills and the tutorial stage, in scenes built by StageScene (StageTests.cs).
 using System.Collections.Generic;
 using System.Linq;
 using StandIn;

@@ -1,4 +1,4 @@
-// Playing a stage (job 8). StageScene builds a level scene's objects, for these tests and the skill tests.
+// Playing a stage. StageScene builds a level scene's objects, for these tests and the skill tests.
 using System;
 using System.Linq;
 using StandIn;
