@@ -126,15 +126,15 @@ public class CharacterStatus : MonoBehaviour
     public void selectTag(int index){
         switch (index) {
         case 0:
-            displayPanel(0);
+            displayPanel(PanelMode_Status);
             previewGameUnit(null);
             break;
         case 1:
-            displayPanel(1);
+            displayPanel(PanelMode_Manage);
             break;
         // Tag 2 uses the same Manage panel as tag 1; only the highlighted tag differs.
         case 2:
-            displayPanel(1);
+            displayPanel(PanelMode_Manage);
             break;
         }
         updateTagButton(index);

@@ -72,10 +72,10 @@ public class EndStagePanel : MonoBehaviour
 		gameObject.SetActiveRecursively(true);
 		levelUp.gameObject.active = false;
 		
-		// A grade of 10000 marks an endless stage; a previous grade of 10000 means the stage had
+		// A grade of NO_GRADE marks an endless stage; a previous grade of NO_GRADE means the stage had
 		// no grade before.
-		bool isNormalEnding = grade != 10000;
-		bool prevHasNoGrade = prevGrade == 10000;
+		bool isNormalEnding = grade != LevelStatus.NO_GRADE;
+		bool prevHasNoGrade = prevGrade == LevelStatus.NO_GRADE;
 		
 		kill.text = "" + killCount;
 		kill.Commit();

@@ -20,7 +20,7 @@ public class IceAnimationController : MonoBehaviour
 	IEnumerator playAnimation() {
 		// Durations are multiplied by 0.1, matching the slowed time scale used during skill
 		// animations.
-		float timeScale = 0.1f;
+		float timeScale = Skill.skillEvaluationAnimationTimeScale;
 		sprite.color = new Color(1,1,1,0);
 		SpriteColorAnimationPlayer player = gameObject.AddComponent<SpriteColorAnimationPlayer>();
 		player.sprite = sprite;

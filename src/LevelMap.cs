@@ -191,9 +191,9 @@ public class LevelMap : MonoBehaviour {
 		string desc = levelStatus.isPassed ? "Best Time " + Utility.displayTime(levelStatus.bestGameDuration) : "NEW LEVEL";
 		dialog.showDialog(levelSettings[index].name, desc);
 		GameObject dialogGrade = dialog.transform.Find("grade").gameObject;
-		// A grade of 10000 stands for no grade yet; any other value indexes the grade sprite
+		// A grade of NO_GRADE stands for no grade yet; any other value indexes the grade sprite
 		// array.
-		if (levelStatus.grade == 10000)
+		if (levelStatus.grade == LevelStatus.NO_GRADE)
 			TK2DUtility.sharedInstance.changeSprite(dialogGrade.GetComponent<tk2dSprite>(), "areamap_ui_6");
 		else
 			TK2DUtility.sharedInstance.changeSprite(dialogGrade.GetComponent<tk2dSprite>(), LevelStatus.gradeSpriteNames[levelStatus.grade]);
@@ -237,9 +237,9 @@ public class LevelMap : MonoBehaviour {
 		if (enabled)
 		{
 			int grade = player.getLevelStatusList(SharedData.selectedZoneIndex)[index].grade;
-			// Same 10000 no-grade rule as the dialog: unrated unlocked levels use the plain
+			// Same NO_GRADE rule as the dialog: unrated unlocked levels use the plain
 			// enabled sprite.
-			string spriteName = grade == 10000 ? levelButtonEnableSpriteName : gradeSpriteNames[grade];
+			string spriteName = grade == LevelStatus.NO_GRADE ? levelButtonEnableSpriteName : gradeSpriteNames[grade];
 			TK2DUtility.sharedInstance.changeSprite(sprite, spriteName);
 		} else
 			TK2DUtility.sharedInstance.changeSprite(sprite, levelButtonDisableSpriteName);

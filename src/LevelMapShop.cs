@@ -35,7 +35,7 @@ public class LevelMapShop : MonoBehaviour {
 		// Every shop gets every tap, so each one checks the target against its own object name.
 		if (targetHTO.name == name) {
 			if (isUnlocked()) {
-				CharacterStatus.targetPanelIndex = 1;
+				CharacterStatus.targetPanelIndex = CharacterStatus.PanelMode_Manage;
 				ScrollSelectPanel.targetTagType = ScrollSelectPanel.TagType.Shop;
 				ScrollSelectPanel.targetGameUnitType = gameUnitType;
 				NavigationController.sharedInstance.pushScene("CharacterStatus");

@@ -36,7 +36,7 @@ public class SaveLoadScene : MonoBehaviour {
 		dialog.transform.position = new Vector3(0, 0, -2);
 		// There are always three slots; missing dialogs are cloned from the first one, so at least
 		// one must be assigned.
-		for (int i = 0; i < 3; i ++) {
+		for (int i = 0; i < SharedData.saveRecordCount; i ++) {
 			SaveRecordDialog saveRecord;
 			if (i >= saveRecordDialogs.Count) {
 				saveRecord = (SaveRecordDialog)Instantiate(saveRecordDialogs[0]);
@@ -46,7 +46,7 @@ public class SaveLoadScene : MonoBehaviour {
 				saveRecord = saveRecordDialogs[i];
 			}
 			// The slots are stacked downward from the first one, 0.6205978 units apart.
-			saveRecord.transform.position = saveRecordDialogs[0].transform.position - new Vector3(0, 0.6205978f * i - 0, 0);
+			saveRecord.transform.position = saveRecordDialogs[0].transform.position - new Vector3(0, 0.6205978f * i, 0);
 			// The names "srd<i>" and "del<i>" carry the slot index, which the tap handlers parse
 			// back.
 			saveRecord.btn.name = "srd" + i;

@@ -61,7 +61,7 @@ public class ScrollBar : MonoBehaviour {
 	private Rect contentPositionBound;
 
 
-	protected int scrollState = 0;
+	protected int scrollState = ScrollState_None;
 	private Vector3 smoothSpeed;
 	private Vector3 targetScrollBarPos;
 	private float previousSpeed;

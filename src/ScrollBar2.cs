@@ -25,7 +25,7 @@ public class ScrollBar2 : MonoBehaviour {
 	
 	public const float animationSpeedMin = 0.4f;// this is used to terminate the animation
 	
-	private int scrollState = 0;
+	private int scrollState = ScrollState_None;
 	private Vector3 smoothSpeed;
 	private Vector3 targetScrollBarPos;
 	private float previousSpeed;

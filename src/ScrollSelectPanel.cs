@@ -163,11 +163,11 @@ public class ScrollSelectPanel : MonoBehaviour {
 		
 		switch(targetHTO.name) {
 			case "scroll arrow left":
-				if(scrollBar.getScrollState() == 0)
+				if(scrollBar.getScrollState() == ScrollBar.ScrollState_None)
 					scrollBar.setTargetScrollPosAnimated(scrollBar.localContentPos() + Vector3.right * scrollBar.frame.width, true);
 				break;
 			case "scroll arrow right":
-				if(scrollBar.getScrollState() == 0)
+				if(scrollBar.getScrollState() == ScrollBar.ScrollState_None)
 					scrollBar.setTargetScrollPosAnimated(scrollBar.localContentPos() + Vector3.left * scrollBar.frame.width, true);
 				break;
 			case "test":
@@ -309,7 +309,7 @@ public class ScrollSelectPanel : MonoBehaviour {
 		}
 		
 		if(selectionType != SelectionType.None) {
-			owner.displayPanel(1);
+			owner.displayPanel(CharacterStatus.PanelMode_Manage);
 			owner.selectTag(1);
 			tagType = TagType.Bag;
 			selectedGameUnit = player.equipedGameUnits[slotIndex];
@@ -984,7 +984,7 @@ public class ScrollSelectPanel : MonoBehaviour {
 		tk2dSprite[] sprites = equipmentPanel.itemIcons;
 		
 		// Four equipment slots are shown; empty ones hide their icon.
-		for(int i = 0; i < 4; i++) {
+		for(int i = 0; i < Player.slotCount; i++) {
 			GameUnit targetGameUnit = player.equipedGameUnits[i];
 			if(targetGameUnit == null) {
 				sprites[i].gameObject.SetActiveRecursively(false);

@@ -650,7 +650,7 @@ public abstract class Stage : MonoBehaviour
 		isWinning = false;
 		
 		// Far beyond any index in the grade tables, so it never reads as an earned grade.
-		grade = 10000; //Lose Grade
+		grade = LevelStatus.NO_GRADE; //Lose Grade
 		
 		setInputEnabled(false);
 		setEnemySystemEnabled(false);

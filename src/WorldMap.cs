@@ -113,7 +113,7 @@ public class WorldMap : MonoBehaviour {
 			break;
 		case "go button":
 			// Only zone 0 can be entered; any later zone shows the locked dialog.
-			if (zoneIndex > 0) {
+			if (zoneIndex > maxZoneIndex) {
 				setUIEnabled(false);
 				dialog.showDialog("Locked", "Coming soon!");
 				dialog.hideNoButton();

@@ -172,7 +172,7 @@ public class InventoryTests
 		Player player = LoadedPlayer(200, true);
 		GlobalStatus.sharedInstance.cash = 7;
 		// What a level map's weapon shop sets before it pushes the scene.
-		CharacterStatus.targetPanelIndex = 1;
+		CharacterStatus.targetPanelIndex = CharacterStatus.PanelMode_Manage;
 		ScrollSelectPanel.targetTagType = ScrollSelectPanel.TagType.Shop;
 		ScrollSelectPanel.targetGameUnitType = GameUnitType.Weapon;
 		Open(true);

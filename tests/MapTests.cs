@@ -254,7 +254,7 @@ public class MapTests
 		Loaded("CharacterStatus");
 		Assert.Equal(ScrollSelectPanel.TagType.Shop, ScrollSelectPanel.targetTagType);
 		Assert.Equal(GameUnitType.Weapon, ScrollSelectPanel.targetGameUnitType);
-		Assert.Equal(1, CharacterStatus.targetPanelIndex);
+		Assert.Equal(CharacterStatus.PanelMode_Manage, CharacterStatus.targetPanelIndex);
 
 		// Once its required level 2 is passed, shop 2 opens on the map it comes back to.
 		Pass(player, 2, 0);
