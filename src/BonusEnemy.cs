@@ -64,8 +64,7 @@ public class BonusEnemy : Enemy
     /// </summary>
     override public void onInit()
     {
-        EnemyAnimation enemyAnimation = (EnemyAnimation)getComponentBy(property.animationPointer);
-        setEnemyAnimation(enemyAnimation);
+        setEnemyAnimation((EnemyAnimation)getComponentBy(property.animationPointer));
 
         base.onInit();
     }

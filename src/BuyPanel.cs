@@ -91,15 +91,15 @@ public class BuyPanel : MonoBehaviour {
             if (onDismiss != null) {
                 // Yes returns 1 only when canBuy is true; otherwise it just closes the dialog with
                 // 0.
-                onDismiss.Invoke(canBuy ? 1 : 0);
+                onDismiss(canBuy ? 1 : 0);
             }
         } else if (index == 2) {
             if (onDismiss != null) {
-                onDismiss.Invoke(0);
+                onDismiss(0);
             }
         } else {
             if (onDismiss != null) {
-                onDismiss.Invoke(0);
+                onDismiss(0);
             }
         }
     }
@@ -109,13 +109,13 @@ public class BuyPanel : MonoBehaviour {
                 Utility.playOneShot("Purchase_Equip");
             }
             if (onDismiss != null) {
-                onDismiss.Invoke(canBuy ? 1 : 0);
+                onDismiss(canBuy ? 1 : 0);
             }
         } else if (index == 2) {//Get Cash
             onDismiss(2);
         } else {
             if (onDismiss != null) {
-                onDismiss.Invoke(0);
+                onDismiss(0);
             }
         }
     }

@@ -57,9 +57,7 @@ public class KeyboardController : MonoBehaviour {
 		if (controllerDelegate != null) {
 			if(Application.isEditor || Application.isWebPlayer) {
 				if (Input.inputString.Length > 0) {
-					char c;
-					foreach(char c0 in Input.inputString) {
-						c = c0;
+					foreach(char c in Input.inputString) {
 		            	// Backspace removes the last character; it does nothing on empty text.
 		            	if (c == "\b"[0]) {
 							if(_text.Length > 0) {

@@ -52,8 +52,8 @@ public class SaveController {
 		return fileContents;
 	}
 
-	public static void SetInt (string key, int i){
-		SetString (key, string.Empty + i); 
+	public static void SetInt (string key, int value){
+		SetString (key, value.ToString()); 
 	}
 
 	public static int GetInt (string key){

@@ -37,7 +37,7 @@ public class SharedData
                 _currentPlayer.inBagGameUnitLists[(int)GameUnitType.Weapon].Add(unit);
                 _currentPlayer.equipGameUnit(unit);
 
-                unit = (GameUnitConstant.sharedInstance.getGameUnitDef(1100001).createNewUnit());
+                unit = GameUnitConstant.sharedInstance.getGameUnitDef(1100001).createNewUnit();
                 _currentPlayer.inBagGameUnitLists[(int)GameUnitType.Armor].Add(unit);
                 _currentPlayer.equipGameUnit(unit);
             }

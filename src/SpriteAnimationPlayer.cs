@@ -42,7 +42,7 @@ public class SpriteAnimationPlayer : MonoBehaviour
 	
 	public static void stop(tk2dSprite sprite)
 	{
-		SpriteAnimationPlayer component = sprite.gameObject.GetComponent<SpriteAnimationPlayer>() as SpriteAnimationPlayer;
+		SpriteAnimationPlayer component = sprite.gameObject.GetComponent<SpriteAnimationPlayer>();
 		
 		if(component != null)
 			GameObject.Destroy(component);

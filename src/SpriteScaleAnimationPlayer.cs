@@ -22,7 +22,7 @@ public class SpriteScaleAnimationPlayer : MonoBehaviour
 	
 	public static void stop(tk2dSprite sprite)
 	{
-		SpriteScaleAnimationPlayer component = sprite.gameObject.GetComponent<SpriteScaleAnimationPlayer>() as SpriteScaleAnimationPlayer;
+		SpriteScaleAnimationPlayer component = sprite.gameObject.GetComponent<SpriteScaleAnimationPlayer>();
 		
 		if(component != null)
 			GameObject.Destroy(component);

@@ -90,8 +90,6 @@ public abstract class Stage : MonoBehaviour
 	protected abstract void hideUI();	
 	protected abstract void onGameWin();
 	protected abstract void onGameOver();
-	
-	private static Dictionary<string,int> cg;
 
 	protected void OnApplicationQuit()
 	{

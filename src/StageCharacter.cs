@@ -35,11 +35,10 @@ public class StageCharacter : MonoBehaviour
 	
 	public StageCharacter()
 	{
-		List<List<SpriteAnimationDef>> animationDefsListTemp =
-		(new List<List<SpriteAnimationDef>>()
+		animationDefsList = new List<List<SpriteAnimationDef>>()
 		{
 			// The Character
-			(new List<SpriteAnimationDef>()
+			new List<SpriteAnimationDef>()
 			{
 				new SpriteAnimationDef()
 				{
@@ -77,10 +76,10 @@ public class StageCharacter : MonoBehaviour
 						},
 					},
 				},
-			}),
+			},
 			
 			// The weapon
-			(new List<SpriteAnimationDef>()
+			new List<SpriteAnimationDef>()
 			{
 			 	new SpriteAnimationDef()
 				{
@@ -114,10 +113,10 @@ public class StageCharacter : MonoBehaviour
 						},
 					},
 				},
-			}),
+			},
 			
 			// The armor
-			(new List<SpriteAnimationDef>()
+			new List<SpriteAnimationDef>()
 			{
 			 	new SpriteAnimationDef()
 				{
@@ -151,10 +150,8 @@ public class StageCharacter : MonoBehaviour
 						},
 					},
 				},
-			}),
-		});
-		
-		animationDefsList = animationDefsListTemp;
+			},
+		};
 	}
 	
 	protected void Start()

@@ -117,7 +117,7 @@ public class StageScriptDialog : MonoBehaviour {
 
 	private void onTouchTapped(GestureRecognizer sender, HitTestObject targetHTO, TouchEvent touch, Vector2 fromPos){
 		// Taps on any other hit object are ignored.
-		if((object)targetHTO != (object)hto) return;
+		if(targetHTO != hto) return;
 		
 		currentScriptIndex+=1;
 		updateScript();

@@ -54,8 +54,7 @@ public class StandardEnemy : Enemy
 
     override public void onInit()
     {
-        EnemyAnimation enemyAnimation = (EnemyAnimation)getComponentBy(property.animationPointer);
-        setEnemyAnimation(enemyAnimation);
+        setEnemyAnimation((EnemyAnimation)getComponentBy(property.animationPointer));
 
         this.enemyAnimation.setAnimationSpeed("showUp", property.showUpSpeed);
 

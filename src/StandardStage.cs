@@ -256,7 +256,7 @@ public class StandardStage : Stage
 		endStagePanel.displayResult(killCount, comboCount, grade, prevGrade, moneyGain, getGameDuration(), expGain, previousLevel, previousExpReq, previousExp, player.level, player.expRequirement, player.exp);
 		// The handler removes itself in onEndStageDisplayFinish, so each display of the panel
 		// handles one dismissal.
-		endStagePanel.onPanelDismiss += new EndStagePanel.OnPanelDismiss(onEndStageDisplayFinish);
+		endStagePanel.onPanelDismiss += onEndStageDisplayFinish;
 	}
 	
 	private void onEndStageDisplayFinish(string btnName)

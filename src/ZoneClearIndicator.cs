@@ -87,16 +87,14 @@ public class ZoneClearIndicator : MonoBehaviour {
 		StoryScene.prefabName = SharedData.getCharacterSetting(SharedData.currentPlayer.career).prefix
 				+ SharedData.zoneSettings[zoneIndex].prefix
 				+ "StoryEnd";
-		StoryScene.onFinish += new StoryScene.OnFinish(onStorySceneFinish);
+		StoryScene.onFinish += onStorySceneFinish;
 		NavigationController.sharedInstance.goScene("StoryScene");
 	}
 	
 	// do stuffs after zone passed
 	protected void onStorySceneFinish()
 	{
-		// Unsubscribing with a new delegate instance still works, because delegates compare equal
-		// by target and method.
-		StoryScene.onFinish -= new StoryScene.OnFinish(onStorySceneFinish);
+		StoryScene.onFinish -= onStorySceneFinish;
 		NavigationController.sharedInstance.popScene();
 	}
 }
