@@ -20,7 +20,7 @@ public class Dialog : MonoBehaviour{
 	public HTOButton noButton;
 	public HTOButton[] otherButtons;
 	
-	protected Vector3 yesBtnPos, yesBtnPos2;
+	protected Vector3 yesBtnPos, yesBtnCenteredPos;
 	/// <summary>
 	/// Holds the tapped button until delayHide reports it, so it must live past the closing
 	/// animation.
@@ -35,8 +35,8 @@ public class Dialog : MonoBehaviour{
 		// The yes button's layout position is saved once, so hideNoButton can center it and
 		// showDialog can put it back.
 		yesBtnPos = yesButton.transform.localPosition;
-		yesBtnPos2 = yesBtnPos;
-		yesBtnPos2.x = 0.0f;
+		yesBtnCenteredPos = yesBtnPos;
+		yesBtnCenteredPos.x = 0.0f;
 	}
 	
 	protected void Start () {
@@ -80,7 +80,7 @@ public class Dialog : MonoBehaviour{
 	
 	public void hideNoButton() {
 		noButton.gameObject.SetActiveRecursively(false);
-		yesButton.transform.localPosition = yesBtnPos2;
+		yesButton.transform.localPosition = yesBtnCenteredPos;
 	}
 	
 	private void onUITapped(GestureRecognizer sender, HitTestObject targetHTO, TouchEvent touch, Vector2 fromPos) {

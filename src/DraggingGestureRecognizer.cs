@@ -33,11 +33,11 @@ public class DraggingGestureRecognizer : GestureRecognizer
 	/// </summary>
 	public override bool onRecognize (TouchEvent touch)
 	{
-		int i = touch.fingerId;
+		int fingerId = touch.fingerId;
 
-		if(!isRecognized[i])
+		if(!isRecognized[fingerId])
 		{
-			if(startPositions[i] == null)
+			if(startPositions[fingerId] == null)
 			{
 				bool check = false;
 				
@@ -60,13 +60,13 @@ public class DraggingGestureRecognizer : GestureRecognizer
 				{
 					if(checkStartCondition(touch))
 					{
-						startPositions[i] = touch.position;		
+						startPositions[fingerId] = touch.position;		
 					}
 				}
 			}
 			else
 			{
-				if(Vector2.Distance(touch.position, (Vector2)startPositions[i]) > threshold)
+				if(Vector2.Distance(touch.position, (Vector2)startPositions[fingerId]) > threshold)
 				{
 					isRecognized[touch.fingerId] = true;
 				}
@@ -75,11 +75,11 @@ public class DraggingGestureRecognizer : GestureRecognizer
 		
 		bool recognized = base.onRecognize(touch);
 
-		TouchMovementVector vector = vectors[i];
+		TouchMovementVector vector = vectors[fingerId];
 
 		// fromPos is updated after the base call, so touchIsRecognized measures this frame's move
 		// against the previous position.
-		if(startPositions[i] != null && vector.fromPos != touch.position)
+		if(startPositions[fingerId] != null && vector.fromPos != touch.position)
 		{
 			vector.fromPos = touch.position;
 			vector.fromTime = Time.time;

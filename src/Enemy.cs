@@ -233,9 +233,9 @@ public abstract class Enemy : PropertyComponent
     /// <summary>
     /// Lets the attack or death animation finish before the enemy is hidden.
     /// </summary>
-    protected virtual IEnumerator waitForDismiss(float attackDuration)
+    protected virtual IEnumerator waitForDismiss(float delay)
     {
-        yield return new WaitForSeconds(attackDuration);
+        yield return new WaitForSeconds(delay);
         this.dismiss();
     }
 

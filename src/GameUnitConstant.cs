@@ -63,27 +63,27 @@ public class GameUnitConstant : PropertyComponent
     }
 
     /// <summary>
-    /// Despite the name, the argument is a gameUnitID; a negative value means no unit and yields
-    /// null, and an unknown ID throws KeyNotFoundException.
+    /// A negative gameUnitID means no unit and yields null, and an unknown ID throws
+    /// KeyNotFoundException.
     /// </summary>
-    public GameUnitDef getGameUnitDef(int index)
+    public GameUnitDef getGameUnitDef(int gameUnitID)
     {
-        if (index < 0)
+        if (gameUnitID < 0)
         {
             return null;
         }
-        return gameUnitDefs[index];
+        return gameUnitDefs[gameUnitID];
     }
 
     /// <summary>
     /// The result keeps the input order, and negative IDs put null entries in it.
     /// </summary>
-    public List<GameUnitDef> getGameUnitDefs(List<int> indexes)
+    public List<GameUnitDef> getGameUnitDefs(List<int> gameUnitIDs)
     {
         List<GameUnitDef> reslut = new List<GameUnitDef>();
-        foreach (int index in indexes)
+        foreach (int gameUnitID in gameUnitIDs)
         {
-            reslut.Add(getGameUnitDef(index));
+            reslut.Add(getGameUnitDef(gameUnitID));
         }
         return reslut;
     }

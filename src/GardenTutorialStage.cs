@@ -81,9 +81,9 @@ public class GardenTutorialStage : StandardStage
 		base.setDisplayPauseMenu (isDisplay);
 		if (firstTry) {
 			if (isDisplay) {
-				GameObject quitRetyzButton = pauseUI.transform.Find("quit").gameObject;
-				quitRetyzButton.GetComponent<tk2dSprite>().color = new Color(0.5f, 0.5f, 0.5f, 1);
-				quitRetyzButton.GetComponent<HTOButton>().enabled = false;
+				GameObject quitButton = pauseUI.transform.Find("quit").gameObject;
+				quitButton.GetComponent<tk2dSprite>().color = new Color(0.5f, 0.5f, 0.5f, 1);
+				quitButton.GetComponent<HTOButton>().enabled = false;
 			} else if (disableAttacker) {
 				// Closing the pause menu may re-enable the attacker through the base class, so it
 				// is turned off again.

@@ -28,11 +28,11 @@ public class GridZSorter : MonoBehaviour {
 	[ContextMenu("Sort")]
 	public void sort() {
 		foreach(Transform child in transform) {
-			Vector3 cLocalPos = child.position;
+			Vector3 childPos = child.position;
 			// Z grows linearly with height; e.g. minY 0, diffY 1, diffZ 0.1 gives a child at y 3 a
 			// z shift of 0.3.
-			cLocalPos.z += (child.position.y - minY) / diffY * diffZ;
-			child.position = cLocalPos;
+			childPos.z += (child.position.y - minY) / diffY * diffZ;
+			child.position = childPos;
 		}
 	}
 }

@@ -88,12 +88,12 @@ public class HolePreferenceGenerator : SimpleEnemyGenerator {
 		} while (randomIndex < 0 || randomIndex >= validHoleCount);
 		Transform chosenTran = validFreeHoles[randomIndex];
 		
-		randomIndex = points.IndexOf(chosenTran);
+		int pointIndex = points.IndexOf(chosenTran);
 		// Clones a new enemy instead of taking one from the pool.
 		Enemy enemy = (Enemy) getComponentBy(currentSpawn.pointer).clone();
-		enemy.transform.position = points[randomIndex].position;
+		enemy.transform.position = points[pointIndex].position;
 		enemy.showUp();
-		stage.enemyGeneratedAt(randomIndex, enemy);
+		stage.enemyGeneratedAt(pointIndex, enemy);
 		return true;
 	}
 }

@@ -586,35 +586,35 @@ public class Player
             return;
         }
 
-        float unit;
+        float newHP;
         if (value < 0)
         {
-            unit = 0;
+            newHP = 0;
         }
         else if (value > maxHP)
         {
-            unit = maxHP;
+            newHP = maxHP;
         }
         else
         {
-            unit = value;
+            newHP = value;
         }
 
-        if (_currentHP == unit)
+        if (_currentHP == newHP)
         {
             return;
         }
 
         // prevHP holds the old value only while listeners run, then equals the new value.
         _prevHP = _currentHP;
-        _currentHP = unit;
+        _currentHP = newHP;
 
         if (onPlayerHPChange != null)
         {
             onPlayerHPChange(this);
         }
 
-        _prevHP = unit;
+        _prevHP = newHP;
 
         // onPlayerDie fires once, on the change that brings HP to 0.
         if (isGoingToDie())
@@ -647,34 +647,34 @@ public class Player
 
     public void setCurrentArmor(float value)
     {
-        float unit;
+        float newArmor;
         if (value < 0)
         {
-            unit = 0;
+            newArmor = 0;
         }
         else if (value > maxArmor)
         {
-            unit = maxArmor;
+            newArmor = maxArmor;
         }
         else
         {
-            unit = value;
+            newArmor = value;
         }
 
-        if (_currentArmor == unit)
+        if (_currentArmor == newArmor)
         {
             return;
         }
 
         _prevArmor = _currentArmor;
-        _currentArmor = unit;
+        _currentArmor = newArmor;
 
         if (onPlayerArmorChange != null)
         {
             onPlayerArmorChange(this);
         }
 
-        _prevArmor = unit;
+        _prevArmor = newArmor;
 
     }
 

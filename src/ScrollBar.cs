@@ -145,11 +145,11 @@ public class ScrollBar : MonoBehaviour {
 		snapPoints = new List<Vector3>();
 		
 		// Floor drops a partial last page, so it gets no snap point.
-		int row = (int) Mathf.Floor(contentSize.x / frame.width);
-		int col = (int) Mathf.Floor(contentSize.y / frame.height);
+		int pageCountX = (int) Mathf.Floor(contentSize.x / frame.width);
+		int pageCountY = (int) Mathf.Floor(contentSize.y / frame.height);
 		
-		for(int i = 0; i < row; ++i) {
-			for(int j = 0; j < col; ++j) {
+		for(int i = 0; i < pageCountX; ++i) {
+			for(int j = 0; j < pageCountY; ++j) {
 				snapPoints.Add(new Vector3(-i * frame.width, -j * frame.height, 0));
 			}
 		}
@@ -378,9 +378,9 @@ public class ScrollBar : MonoBehaviour {
 		
 		// Above half the threshold with motion away from the point on any axis counts as an
 		// overshoot, handled by the damped animation.
-		bool isSnappingSlowly = (smoothSpeed.magnitude > snapSpeedThreshold / 2);
+		bool isSnappingFast = (smoothSpeed.magnitude > snapSpeedThreshold / 2);
 		isSnapDamping = (
-			isSnappingSlowly &&
+			isSnappingFast &&
 			(
 				(dist.x * smoothSpeed.x < 0) || 
 				(dist.y * smoothSpeed.y < 0)
@@ -391,7 +391,7 @@ public class ScrollBar : MonoBehaviour {
 			setTargetScrollPosAnimated(snapPt, true);
 		}
 		else {
-			if(!isSnappingSlowly) {
+			if(!isSnappingFast) {
 				// Slow motion is boosted to twice the threshold so the snap finishes promptly.
 				smoothSpeed = dist.normalized * snapSpeedThreshold * 2;
 			}
@@ -416,13 +416,13 @@ public class ScrollBar : MonoBehaviour {
 	public Vector3 findNearestSnapPoint(Vector3 tarPoint)
 	{
 		Vector3 finalPt = Vector3.zero;
-		float distThreshold = -1;
+		float minDist = -1;
 		
 		foreach(Vector3 snapPt in snapPoints) {
 			float dist = Vector3.Distance(toTransfromPos(snapPt), tarPoint);
-			if(distThreshold < 0 || dist < distThreshold) {
+			if(minDist < 0 || dist < minDist) {
 				finalPt = snapPt;
-				distThreshold = dist; 
+				minDist = dist; 
 			}
 		}
 		

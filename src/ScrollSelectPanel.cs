@@ -262,9 +262,9 @@ public class ScrollSelectPanel : MonoBehaviour {
 		
 		// Scroll items are named "scroll item N" by updateScrollBar, so N is also their index in
 		// displayingGameUnitList.
-		int getPos = System.Int32.Parse(btnName.Substring(12));
+		int itemIndex = System.Int32.Parse(btnName.Substring(12));
 		
-		selectedGameUnit = displayingGameUnitList[getPos];
+		selectedGameUnit = displayingGameUnitList[itemIndex];
 		
 		return true;
 	}
@@ -328,9 +328,9 @@ public class ScrollSelectPanel : MonoBehaviour {
 	}
 	protected bool selectTypeButton(string btnName) {
 		if(btnName.StartsWith("type button")) {
-			int getPos = System.Int32.Parse(btnName.Substring(12));
+			int typeIndex = System.Int32.Parse(btnName.Substring(12));
 			
-			selectedGameUnitType = GameUnitDef.gameUnitTypes[getPos];
+			selectedGameUnitType = GameUnitDef.gameUnitTypes[typeIndex];
 			selectedGameUnit = (displayingGameUnitList.Count == 0) ? null : displayingGameUnitList[0];
 			return true;
 		}
@@ -695,10 +695,10 @@ public class ScrollSelectPanel : MonoBehaviour {
 	protected void updateGameUnitTypeButton() {
 		int curTypeIndex = GameUnitDef.gameUnitTypes.IndexOf(selectedGameUnitType);
 		for(int i = 0;i < gameUnitTypeButtons.Count;i++) {
-			bool shouldEnabled = i == curTypeIndex;
+			bool isCurrentType = i == curTypeIndex;
 			// The current type's button is disabled so it cannot be tapped again; the others stay
 			// enabled.
-			gameUnitTypeButtons[i].enabled = !shouldEnabled;
+			gameUnitTypeButtons[i].enabled = !isCurrentType;
 		}
 	}
 	
@@ -759,7 +759,7 @@ public class ScrollSelectPanel : MonoBehaviour {
 		Rect targetFrame = scrollBar.frame;
 		float displayCenter = targetFrame.width / 2;
 		float posBetweenItems = 0.18f;
-		float firstItemPos = 0.092f;
+		float itemY = 0.092f;
 		int maxItemPerRow = 4;
 		
 		Utility.removeAllChild(scrollBar.content.transform);
@@ -820,18 +820,18 @@ public class ScrollSelectPanel : MonoBehaviour {
 		// the centre.
 		float firstItemX = displayCenter - (maxItemPerRow - 1) / 2.0f * posBetweenItems;
 		//scroll size
-		int cols = (itemList.Count - 1) / maxItemPerRow + 1;
+		int pageCount = (itemList.Count - 1) / maxItemPerRow + 1;
 		
-		scrollBar.contentSize = new Vector2(cols * targetFrame.width, targetFrame.height);
+		scrollBar.contentSize = new Vector2(pageCount * targetFrame.width, targetFrame.height);
 		
 		scrollBarButtons = new List<HTOButton>();
 		
 		for(int i = 0;i < itemList.Count;i++) {
 			tk2dSprite itemSprite = itemList[i];
-			int rows = i / maxItemPerRow;
-			int cols2 = i % maxItemPerRow;
-			// Despite its name, rows is the page index: each page is shifted by one frame width.
-			Vector3 itemPos = new Vector3(rows * targetFrame.width + firstItemX + posBetweenItems * cols2, firstItemPos, 0);
+			int page = i / maxItemPerRow;
+			int column = i % maxItemPerRow;
+			// Each page is shifted by one frame width.
+			Vector3 itemPos = new Vector3(page * targetFrame.width + firstItemX + posBetweenItems * column, itemY, 0);
 			itemSprite.name = "scroll item " + i;
 			itemSprite.transform.parent = scrollBar.content.transform;
 			itemSprite.transform.localPosition = itemPos;
@@ -878,11 +878,11 @@ public class ScrollSelectPanel : MonoBehaviour {
 		if(selectedGameUnit == null) {
 			itemName.gameObject.active = false;
 			description.gameObject.active = false;
-			foreach(tk2dSprite i in attributeIcons) {
-				i.gameObject.active = false;
+			foreach(tk2dSprite icon in attributeIcons) {
+				icon.gameObject.active = false;
 			}
-			foreach(tk2dTextMesh i in attributes) {
-				i.gameObject.active = false;
+			foreach(tk2dTextMesh attributeText in attributes) {
+				attributeText.gameObject.active = false;
 			}
 			itemIcon.gameObject.active = false;
 			priceIcon.gameObject.active = false;

@@ -198,7 +198,7 @@ public class SimpleEnemyGenerator : EnemyGenerator {
 		} while (randomIndex < 0 || randomIndex >= emptyHoleCount);
 		Transform chosenTran = freeHoles[randomIndex];
 		
-		randomIndex = points.IndexOf(chosenTran);
+		int pointIndex = points.IndexOf(chosenTran);
 		
 		// Picks a spawn by cumulative probability, e.g. with 0.3 and 0.7 a roll of 0.5 picks the
 		// second. If the probabilities add up to less than the roll, the first spawn is used.
@@ -218,7 +218,7 @@ public class SimpleEnemyGenerator : EnemyGenerator {
 		}
 		Enemy enemy = getEnemyFromPool((Enemy)getComponentBy(spawn.pointer));
 		
-		stage.enemyGeneratedAt(randomIndex, enemy);
+		stage.enemyGeneratedAt(pointIndex, enemy);
 		enemy.showUp();
 		return true;
 	}

@@ -32,7 +32,7 @@ public class StatusPanel : MonoBehaviour {
 	protected void OnEnable () {
 		if (!isStarted)
 			return;
-		updateAttribute();
+		updateUI();
 	}
 	
 	void initUI () {
@@ -40,7 +40,7 @@ public class StatusPanel : MonoBehaviour {
 		expBarScaleXMax = expBar.scale.x;
 	}
 	
-	void updateAttribute () {
+	void updateUI () {
 		nameText.text = player.getCharacterSetting().name;
 		nameText.Commit();
 		descText.text = TextUtils.WordWrap(player.getCharacterSetting().description, 40);

@@ -66,7 +66,7 @@ public class TappingGestureRecognizer : GestureRecognizer
 	
 	public override bool onRecognize (TouchEvent touch)
 	{
-		int i = touch.fingerId;
+		int fingerId = touch.fingerId;
 		
 		// A touch that begins never counts as a tap in the same frame. It only records the hit
 		// target and start position.
@@ -76,7 +76,7 @@ public class TappingGestureRecognizer : GestureRecognizer
 			
 			if(targetHTO != null)
 			{
-				startPositions[i] = touch.position;
+				startPositions[fingerId] = touch.position;
 				
 				if(onTouchPressing != null)
 				{
@@ -85,18 +85,18 @@ public class TappingGestureRecognizer : GestureRecognizer
 			}
 			else
 			{
-				startPositions[i] = null;
+				startPositions[fingerId] = null;
 			}
 			
 			return false;
 		}
 		
-		if(startPositions[i] == null)
+		if(startPositions[fingerId] == null)
 			return false;
 		
 		if(touch.phase != TouchPhase.Canceled && touch.phase != TouchPhase.Ended)
 		{
-			if(Vector2.Distance(touch.position, (Vector2)startPositions[i]) <= threshold)
+			if(Vector2.Distance(touch.position, (Vector2)startPositions[fingerId]) <= threshold)
 			{
 				if(targetHTO != null && onTouchPressing != null)
 				{
@@ -108,7 +108,7 @@ public class TappingGestureRecognizer : GestureRecognizer
 		{
 			// It counts as a tap only if the finger lifts within threshold pixels of where it
 			// began; this also applies when the touch is canceled.
-			if(Vector2.Distance(touch.position, (Vector2)startPositions[i]) <= threshold)
+			if(Vector2.Distance(touch.position, (Vector2)startPositions[fingerId]) <= threshold)
 			{
 				if(targetHTO != null)
 				{

@@ -3,7 +3,7 @@ using UnityEngine;
 public class VFXPreview : MonoBehaviour {
 	public int index;
 	
-	protected Transform successVFXPrefab;
+	protected Transform successVFX;
 	private bool isPressing = false;
 	
 	void Start () {		
@@ -13,10 +13,10 @@ public class VFXPreview : MonoBehaviour {
 		// index must be between 0 and 4, or the array access throws.
 		string name = vfxNames[index];
 		
-		successVFXPrefab = ((GameObject)Instantiate(Resources.Load(name))).transform;
+		successVFX = ((GameObject)Instantiate(Resources.Load(name))).transform;
 		
 		// Automatic emission is turned off so particles appear only when emit is called.
-		foreach(Transform child in successVFXPrefab)
+		foreach(Transform child in successVFX)
 		{
 			if(child.particleEmitter != null)
 			{
@@ -44,9 +44,9 @@ public class VFXPreview : MonoBehaviour {
 	
 	void emit(Vector3 pos)
 	{
-		successVFXPrefab.transform.position = pos;
+		successVFX.position = pos;
 		
-		foreach(Transform child in successVFXPrefab)
+		foreach(Transform child in successVFX)
 		{
 			if(child.particleEmitter != null)
 			{
