@@ -131,7 +131,7 @@ public static class StageScene
 		return bar;
 	}
 
-	// A tap at the screen point of hole i.
+	// A tap at the screen point of a world point.
 	public static void TapAt(float x, float y) { Play.Tap((Vector2)Camera.main.WorldToScreenPoint(new Vector3(x, y, 0))); }
 
 	// Waits out the script dialog's fade-in, taps once per line, waits out the fade-out.
@@ -144,6 +144,7 @@ public static class StageScene
 		Host.Run(0.6f);
 	}
 
+	// A tap at the screen point of hole i.
 	public static void TapHole(int i) { Play.Tap(stage.points[i].gameObject); }
 
 	// The enemies showing now.
